@@ -1,0 +1,32 @@
+using System.Windows.Forms;
+using RenderHeads.GPUImage;
+using System.Drawing;
+
+
+namespace valdedor
+{
+    /// <summary>
+    /// Contract for controls that expose an image filter and accept a colour picked from the
+    /// preview.
+    /// </summary>
+    public interface IFilterControl
+    {
+        IImageFilter Filter { get; }
+        void SetPickedColour(Color c);
+    }
+
+    /// <summary>
+    /// Provides no-op defaults so that subclasses override only what they use. The default Filter
+    /// is null.
+    /// </summary>
+    public abstract class FilterControl : UserControl, IFilterControl
+    {
+        protected bool m_active;
+
+        public bool Active { get { return m_active; } set { m_active = value; } }
+        public virtual IImageFilter Filter { get { return null; } }
+        public virtual void SetPickedColour(Color c) { }
+        public virtual void UpdateControls() { }
+        public virtual void Collapse() { }
+    }
+}
