@@ -258,24 +258,24 @@ namespace RenderHeads.GPUImage
                 int tileHeight = maxTileHeight - TileOverlapPixels * 2;
 
                 // tile vertically
-                for (int yy = 0; yy < ImageHeight - 1; yy += tileHeight)
+                for (int yy = 0; yy < ImageHeight; yy += tileHeight)
                 {
                     int tileTop = yy;
-                    int tileBottom = Math.Min(ImageHeight - 1, yy + tileHeight);
+                    int tileBottom = Math.Min(ImageHeight, yy + tileHeight);
                     // Margins are clamped at the image border, so edge tiles have a narrower
                     // overlap on their outer side.
                     int texTop = Math.Max(0, tileTop - TileOverlapPixels);
-                    int texBottom = Math.Min(ImageHeight - 1, tileBottom + TileOverlapPixels);
+                    int texBottom = Math.Min(ImageHeight, tileBottom + TileOverlapPixels);
 
                     int h = (tileBottom - tileTop);
 
                     // tile horizontally
-                    for (int xx = 0; xx < ImageWidth - 1; xx += tileWidth)
+                    for (int xx = 0; xx < ImageWidth; xx += tileWidth)
                     {
                         int tileLeft = xx;
-                        int tileRight = Math.Min(ImageWidth - 1, xx + tileWidth);
+                        int tileRight = Math.Min(ImageWidth, xx + tileWidth);
                         int texLeft = Math.Max(0, tileLeft - TileOverlapPixels);
-                        int texRight = Math.Min(ImageWidth - 1, tileRight + TileOverlapPixels);
+                        int texRight = Math.Min(ImageWidth, tileRight + TileOverlapPixels);
 
                         int w = (tileRight - tileLeft);
 

@@ -2,7 +2,7 @@ using SlimDX;
 using SlimDX.Direct3D9;
 
 // Utility functions for this ecosystem
-using RenderHeads.GPUImage.Utility;
+using static RenderHeads.GPUImage.Utility;
 
 using System.Drawing;
 

@@ -1116,10 +1116,10 @@ namespace RenderHeads.GPUImage
                 for (int i = 0; i < nlines; i++)
                 {
                     // The bitmap lock covers only bitmapArea, so Scan0 already points at its
-                    // top-left pixel and rows are tightly packed at Width*4 bytes; ToInt32
-                    // truncates pointers, so this arithmetic assumes a 32-bit process.
-                    IntPtr src = new IntPtr(bd.Scan0.ToInt32() + (i*srcPitch));
-                    IntPtr dst = new IntPtr(d.Data.DataPointer.ToInt32() + (i*dstPitch));
+                    // top-left pixel and rows are tightly packed at Width*4 bytes; the
+                    // arithmetic is 64-bit so pointers are not cut in a 64-bit process.
+                    IntPtr src = new IntPtr(bd.Scan0.ToInt64() + (i*srcPitch));
+                    IntPtr dst = new IntPtr(d.Data.DataPointer.ToInt64() + (i*dstPitch));
 
                     MoveMemory(dst, src, pitch);
                 }
@@ -1184,17 +1184,18 @@ namespace RenderHeads.GPUImage
 
             DataRectangle dataRect = sysSurf.LockRectangle(LockFlags.ReadOnly);
             IntPtr p = dataRect.Data.DataPointer;
-            Int32 src = p.ToInt32();
+            Int64 src = p.ToInt64();
 
             // Apply the update region if the source is coming from a texture which under D3D has to be powers of 2
             src += textureOffsetX*4;
 
-            // Lock the entire bitmap contents to write operations
-            System.Drawing.Imaging.BitmapData bd = bitmap.LockBits(bitmapRegion,
-                System.Drawing.Imaging.ImageLockMode.WriteOnly,
+            // Lock the entire bitmap contents and write at the region: Mono's libgdiplus also
+            // copies a locked sub-rectangle's rows to the bitmap's origin.
+            System.Drawing.Imaging.BitmapData bd = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                System.Drawing.Imaging.ImageLockMode.ReadWrite,
                 System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-            Int32 dst = bd.Scan0.ToInt32();
+            Int64 dst = bd.Scan0.ToInt64() + bitmapRegion.Y*bd.Stride + bitmapRegion.X*4;
 
             // Copy the bytes from graphics card to the bitmap
             try
@@ -1245,13 +1246,13 @@ namespace RenderHeads.GPUImage
             // read from offset 0.
             DataRectangle dataRect = sysSurf.LockRectangle(surfaceRegion, LockFlags.ReadOnly);
             IntPtr p = dataRect.Data.DataPointer;
-            Int32 src = p.ToInt32();
+            Int64 src = p.ToInt64();
 
             Rectangle r = new Rectangle(0, 0, surfaceRegion.Width, surfaceRegion.Height);
             System.Drawing.Imaging.BitmapData bd = bitmap.LockBits(r, System.Drawing.Imaging.ImageLockMode.WriteOnly,
                 System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-            Int32 dst = bd.Scan0.ToInt32();
+            Int64 dst = bd.Scan0.ToInt64();
 
             // Copy the bytes from graphics card to the bitmap
             try
@@ -1276,6 +1277,42 @@ namespace RenderHeads.GPUImage
             m_textureCache.ReleaseSystemSurface(ref sysSurf);
 
             return bitmap;
+        }
+
+        /// <summary>
+        ///     Pulls the texture across into a system memory surface and copies it into the array, 4 bytes a
+        ///     pixel with rows packed.  Returns false when the array cannot hold the whole texture.
+        /// </summary>
+        public bool CopyTextureIntoArray(Texture texture, byte[] data)
+        {
+            using (Surface surface = texture.GetSurfaceLevel(0))
+            {
+                int width = surface.Description.Width;
+                int height = surface.Description.Height;
+                if (data == null || data.Length < width*height*4)
+                    return false;
+
+                Surface sysSurf = m_textureCache.GetSystemSurface(width, height);
+                m_device.GetRenderTargetData(surface, sysSurf);
+
+                DataRectangle dataRect = sysSurf.LockRectangle(LockFlags.ReadOnly);
+                try
+                {
+                    for (int i = 0; i < height; i++)
+                    {
+                        dataRect.Data.Seek(i*dataRect.Pitch, SeekOrigin.Begin);
+                        dataRect.Data.Read(data, i*width*4, width*4);
+                    }
+                }
+                finally
+                {
+                    sysSurf.UnlockRectangle();
+                    dataRect.Data.Dispose();
+                }
+
+                m_textureCache.ReleaseSystemSurface(ref sysSurf);
+            }
+            return true;
         }
 
         #endregion
