@@ -449,21 +449,21 @@ namespace valdedor
                 if (m_Image != null)
                 {
                     // A still image loaded in m_Image replaces the camera as the BGRA32 source.
-                    m_processor.Start(m_Image.Width, m_Image.Height, ImageProcessor.SourceFormat.BGRA32, true);
+                    m_processor.Start(m_Image.Width, m_Image.Height, ImageProcessor.SourceFormat.RGBA32, true);
                 }
                 else
                 {
-                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.VIDEO_IYUV)
+                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.Format_YCbCr_YUV2_422)
                     {
-                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.IYUV, m_cameraPlayer.IsTopDown);
+                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.YCbCr_YUV2_422, m_cameraPlayer.IsTopDown);
                     }
-                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.VIDEO_NV12)
+                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.Format_YCbCr_UYVY_422)
                     {
-                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.NV12, m_cameraPlayer.IsTopDown);
+                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.YCbCr_UYVY_422, m_cameraPlayer.IsTopDown);
                     }
-                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.VIDEO_RGBA32)
+                    if (m_cameraPlayer.GetFrameFormat() == CameraRenderer.VideoFormat.Format_RGBA32)
                     {
-                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.BGRA32, m_cameraPlayer.IsTopDown);
+                        m_processor.Start(m_cameraPlayer.Width, m_cameraPlayer.Height, ImageProcessor.SourceFormat.RGBA32, m_cameraPlayer.IsTopDown);
                     }
                 }
             }

@@ -52,9 +52,9 @@ namespace RenderHeads.GPUImage
             m_renderer = m_captureManager.CreateVideoCapture(name, allowNativeFormat, format);
             if (m_renderer != null)
             {
-                // A native format such as IYUV or NV12 is kept as is; otherwise frames are read as
+                // A native format such as RGBA32 or YCbCr is kept as is; otherwise frames are read as
                 // RGBA32.
-                if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.VIDEO_NONE)
+                if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.Format_Unknown)
                 {
                     m_frame = m_renderer.GetImageNative();
                 }

@@ -34,7 +34,7 @@ namespace RenderHeads.GPUImage
 
                     m_lastFrameRendered = m_renderer.GetLastFrameRendered();
 
-                    if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.VIDEO_NONE)
+                    if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.Format_Unknown)
                     {
                         m_frame = m_renderer.GetImageNative();
                     }
@@ -66,12 +66,12 @@ namespace RenderHeads.GPUImage
         {
             if (m_renderer != null)
             {
-                if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.VIDEO_NONE)
+                if (m_renderer.GetNativeFormat() != CameraRenderer.VideoFormat.Format_Unknown)
                 {
                     return m_renderer.GetNativeFormat();
                 }
             }
-            return CameraRenderer.VideoFormat.VIDEO_RGBA32;
+            return CameraRenderer.VideoFormat.Format_RGBA32;
         }
 
         public byte[] GetFrame()
