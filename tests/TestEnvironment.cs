@@ -30,10 +30,22 @@ namespace valdedor.Tests
                         SaveCamera(Path.Combine(cameras, "camara-a.png"), 320, 180);
                         SaveCamera(Path.Combine(cameras, "camara-b.png"), 200, 150);
                         Environment.SetEnvironmentVariable("VALDEDOR_CAMERAS", cameras);
+                        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(s_root, "appdata"));
+                        CopyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "facebook"), Path.Combine(s_root, "facebook"));
+                        Environment.SetEnvironmentVariable("VALDEDOR_FACEBOOK", Path.Combine(s_root, "facebook"));
                     }
                     return s_root;
                 }
             }
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(from))
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
 
         static void SaveCamera(string path, int width, int height)

@@ -220,6 +220,7 @@ namespace valdedor
             // Camera may be null here; the other string fields are mapped to "" explicitly.
             configElem.SetAttribute("camera", Camera);
             configElem.SetAttribute("photoTime", PhotoTime.ToString());
+            configElem.SetAttribute("printScale", PrintScale.ToString());
             configElem.SetAttribute("printer", Printer1.Printer == null ? "" : Printer1.Printer);
             configElem.SetAttribute("photoWidth", Printer1.PhotoWidth.ToString());
             configElem.SetAttribute("photoX", Printer1.PhotoX.ToString());

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using RenderHeads.GPUImage;
+using RenderHeads.GPUImage.ChromaKey;
 using System.Drawing;
 
 
@@ -8,11 +9,17 @@ namespace valdedor
     /// <summary>
     /// Contract for controls that expose an image filter and accept a colour picked from the
     /// preview.
-    /// </summary>
+	/// A chroma-key filter paired with its UI controls.
+	/// </summary>
     public interface IFilterControl
     {
-        IImageFilter Filter { get; }
+		bool Active{ get; set; }
+		IImageFilter Filter { get; } 
+		/// <summary>
+		/// Takes the colour the user picked as the key colour.
+		/// </summary>
         void SetPickedColour(Color c);
+		void UpdateControls();
     }
 
     /// <summary>

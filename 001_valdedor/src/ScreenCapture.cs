@@ -24,7 +24,7 @@ namespace valdedor
 
             if (background == null)
             {
-                background = Image.FromFile(Settings.I.DataDir + "\\photo_preview" + Path.DirectorySeparatorChar + "photo_preview_bg.png");
+                background = Image.FromFile(Settings.I.DataDir + "/photo_preview" + Path.DirectorySeparatorChar + "photo_preview_bg.png");
             }
 
             Fondo = background;
@@ -33,7 +33,7 @@ namespace valdedor
             // again.
             if (Gradient == null)
             {
-                Gradient = Image.FromFile(Settings.I.DataDir + "\\photo_preview" + Path.DirectorySeparatorChar + "timer_gradient.png");
+                Gradient = Image.FromFile(Settings.I.DataDir + "/photo_preview" + Path.DirectorySeparatorChar + "timer_gradient.png");
             }
 
             TimeToShoot = Config.I.PhotoTime;
@@ -49,7 +49,7 @@ namespace valdedor
             // never move the flow on.
             TimeOut = TimeToShoot;
             AlreadyTimedOut = false;
-            valdedor.Form.PhotoCaptured = null;
+            Form.PhotoCaptured = null;
 
             Form.AddCameraControl();
             CameraCtrl = Form.CameraCtrl;
@@ -85,7 +85,7 @@ namespace valdedor
                     }
                 }
             }
-            else if (valdedor.Form.PhotoCaptured != null)
+            else if (Form.PhotoCaptured != null)
             {
                 SwitchTo = Screen.Id.Choice;
             }

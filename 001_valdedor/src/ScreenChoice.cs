@@ -96,11 +96,11 @@ namespace valdedor
 
       // Loaded on first construction only, so a changed file is not picked up until restart.
       if (background == null)
-        background = Image.FromFile(Settings.I.DataDir + "\\photo_taken\\photo_taken_bg.png");
+        background = Image.FromFile(Settings.I.DataDir + "/photo_taken/photo_taken_bg.png");
       Fondo = background;
 
       if (CheckBox == null)
-        CheckBox = Image.FromFile(Settings.I.DataDir + "\\photo_taken\\check_box.png");
+        CheckBox = Image.FromFile(Settings.I.DataDir + "/photo_taken/check_box.png");
 
       // Whether e-mail is ticked at start follows the configured mail button default.
       SendEmail = Settings.I.MailButtonEnabled;

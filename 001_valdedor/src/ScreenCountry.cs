@@ -12,7 +12,7 @@ namespace valdedor
 
     public ScreenCountry(UserForm _form) : base(_form, Screen.Id.Country)
 		{
-      Fondo = Image.FromFile(Settings.I.DataDir + "\\sel_country\\sel_country_bg.png");
+      Fondo = Image.FromFile(Settings.I.DataDir + "/sel_country/sel_country_bg.png");
 
       // Split mode gives two half-screen touch areas; otherwise the whole screen is one area
       // mapped to the left page.

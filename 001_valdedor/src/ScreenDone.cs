@@ -21,9 +21,9 @@ namespace valdedor
       PhotoCaptured = GetLayRect("photoCaptured", new Point());
 
       if (Frame == null)
-        Frame = Image.FromFile(Settings.I.DataDir + "\\done\\photo_frame.png");
+        Frame = Image.FromFile(Settings.I.DataDir + "/done/photo_frame.png");
       if (background == null)
-        background = Image.FromFile(Settings.I.DataDir + "\\done\\done_0_bg.png");
+        background = Image.FromFile(Settings.I.DataDir + "/done/done_0_bg.png");
       Fondo = background;
       Rects.Add(GetLayRect("startAgain", new Point()));
     }

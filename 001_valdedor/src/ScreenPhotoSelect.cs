@@ -30,7 +30,7 @@ namespace valdedor
       PhotoSelect = Settings.I.GetLayoutRect("photoSelected");
 
       if (background == null)
-        background = Image.FromFile(Settings.I.DataDir + "\\sel_photo\\sel_photo_bg.png");
+        background = Image.FromFile(Settings.I.DataDir + "/sel_photo/sel_photo_bg.png");
       Fondo = background;
 
       // Both lists load together so PhotoOn and PhotoOff always hold NumPhotos images each.
@@ -40,8 +40,8 @@ namespace valdedor
         PhotoOff = new List<Image>();
         for (int i = 0; i < Settings.I.NumPhotos; i++)
         {
-          PhotoOn.Add(Image.FromFile(string.Format(Settings.I.DataDir + "\\sel_photo\\{0}.png", i)));
-          PhotoOff.Add(Image.FromFile(string.Format(Settings.I.DataDir + "\\sel_photo\\{0}_.png", i)));
+          PhotoOn.Add(Image.FromFile(string.Format(Settings.I.DataDir + "/sel_photo/{0}.png", i)));
+          PhotoOff.Add(Image.FromFile(string.Format(Settings.I.DataDir + "/sel_photo/{0}_.png", i)));
         }
       }
       RECT_SIGUIENTE = Settings.I.NumPhotos;

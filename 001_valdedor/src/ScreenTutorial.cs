@@ -13,7 +13,7 @@ namespace valdedor
     public ScreenTutorial(UserForm _form) : base(_form, Screen.Id.Tutorial)
     {
       if (background == null)
-        background = Image.FromFile(Settings.I.DataDir + "\\tutorial\\tutorial_bg.png");
+        background = Image.FromFile(Settings.I.DataDir + "/tutorial/tutorial_bg.png");
       Fondo = background;
     }
 

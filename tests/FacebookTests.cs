@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Facebook;
+using Xunit;
+
+namespace valdedor.Tests
+{
+    public class FacebookTests
+    {
+        const string UserToken = "muestra-token-operador";
+
+        public FacebookTests()
+        {
+            Assert.NotNull(Booth.Main);
+        }
+
+        static string[] Albums(string pageId)
+        {
+            string albums = Path.Combine(TestEnvironment.Root, "facebook", "pages", pageId, "albums");
+            return Directory.GetDirectories(albums).OrderBy(a => a, StringComparer.Ordinal).Select(a => File.ReadAllText(Path.Combine(a, "name.txt")) + ": " + Directory.GetFiles(a, "*.jpg").Length).ToArray();
+        }
+
+        [Fact]
+        public void OnlyAnAdministeredPageCanBeInitialised()
+        {
+            FacebookPhotoUpload admin = new FacebookPhotoUpload(UserToken, "1001", "Album admin", "admin_");
+            Assert.Equal(FacebookPhotoUpload.Result.Ok, admin.Initialize());
+            admin.Shutdown();
+
+            Assert.Equal(FacebookPhotoUpload.Result.NoFanPageAdmin, new FacebookPhotoUpload(UserToken, "1003", "Album", "x_").Initialize());
+            Assert.Throws<FacebookOAuthException>(() => new FacebookPhotoUpload("token-desconocido", "1001", "Album", "x_").Initialize());
+        }
+
+        [Fact]
+        public void UploadsFillDatedAlbumsOf150AndClosingWaitsForTheQueue()
+        {
+            FacebookPhotoUpload upload = new FacebookPhotoUpload(UserToken, "1002", "Album lote", "lote_");
+            using (Bitmap photo = new Bitmap(30, 20))
+                for (int i = 0; i < 151; i++)
+                    upload.UploadPhoto(photo);
+            Assert.Equal(151, upload.ImagesToGo);
+            Assert.False(upload.CanShutDown);
+
+            Assert.Equal(FacebookPhotoUpload.Result.Ok, upload.Initialize());
+            upload.RequestShutdown();
+            Ui.Run(() => new FacebookUploadWait(new List<FacebookPhotoUpload> { upload }).ShowDialog());
+            Assert.True(upload.CanShutDown);
+            upload.Shutdown();
+
+            string album = "Album lote " + DateTime.Now.ToString("dd/MM/yyyy");
+            Assert.Equal(new[] { album + " 1: 150", album + " 2: 1" }, Albums("1002").Where(a => a.StartsWith("Album lote")).ToArray());
+        }
+    }
+}
