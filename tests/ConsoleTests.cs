@@ -8,6 +8,7 @@ using Xunit;
 namespace valdedor.Tests
 {
     /// <summary>The operator console's jobs, through its buttons and dialogs.</summary>
+    [Collection("Booth")]
     public class ConsoleTests
     {
         /// <summary>The config as saved in its file; Config's constructor publishes itself, so I is put back.</summary>

@@ -8,10 +8,9 @@ using Xunit;
 
 namespace valdedor.Tests
 {
+    [Collection("Booth")]
     public class FacebookTests
     {
-        const string UserToken = "muestra-token-operador";
-
         public FacebookTests()
         {
             Assert.NotNull(Booth.Main);
@@ -26,18 +25,18 @@ namespace valdedor.Tests
         [Fact]
         public void OnlyAnAdministeredPageCanBeInitialised()
         {
-            FacebookPhotoUpload admin = new FacebookPhotoUpload(UserToken, "1001", "Album admin", "admin_");
+            FacebookPhotoUpload admin = new FacebookPhotoUpload(Booth.UserToken, "1001", "Album admin", "admin_");
             Assert.Equal(FacebookPhotoUpload.Result.Ok, admin.Initialize());
             admin.Shutdown();
 
-            Assert.Equal(FacebookPhotoUpload.Result.NoFanPageAdmin, new FacebookPhotoUpload(UserToken, "1003", "Album", "x_").Initialize());
+            Assert.Equal(FacebookPhotoUpload.Result.NoFanPageAdmin, new FacebookPhotoUpload(Booth.UserToken, "1003", "Album", "x_").Initialize());
             Assert.Throws<FacebookOAuthException>(() => new FacebookPhotoUpload("token-desconocido", "1001", "Album", "x_").Initialize());
         }
 
         [Fact]
         public void UploadsFillDatedAlbumsOf150AndClosingWaitsForTheQueue()
         {
-            FacebookPhotoUpload upload = new FacebookPhotoUpload(UserToken, "1002", "Album lote", "lote_");
+            FacebookPhotoUpload upload = new FacebookPhotoUpload(Booth.UserToken, "1002", "Album lote", "lote_");
             using (Bitmap photo = new Bitmap(30, 20))
                 for (int i = 0; i < 151; i++)
                     upload.UploadPhoto(photo);

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace valdedor.Tests
 {
+    [Collection("Booth")]
     public class ProgramRulesTests
     {
         public ProgramRulesTests()
