@@ -9,17 +9,17 @@ namespace valdedor
     /// <summary>
     /// Contract for controls that expose an image filter and accept a colour picked from the
     /// preview.
-	/// A chroma-key filter paired with its UI controls.
-	/// </summary>
+    /// A chroma-key filter paired with its UI controls.
+    /// </summary>
     public interface IFilterControl
     {
-		bool Active{ get; set; }
-		IImageFilter Filter { get; } 
-		/// <summary>
-		/// Takes the colour the user picked as the key colour.
-		/// </summary>
+        bool Active{ get; set; }
+        IImageFilter Filter { get; }
+        /// <summary>
+        /// Takes the colour the user picked as the key colour.
+        /// </summary>
         void SetPickedColour(Color c);
-		void UpdateControls();
+        void UpdateControls();
     }
 
     /// <summary>
