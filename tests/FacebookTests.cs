@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Facebook;
 using Xunit;
 
@@ -31,6 +32,36 @@ namespace valdedor.Tests
 
             Assert.Equal(FacebookPhotoUpload.Result.NoFanPageAdmin, new FacebookPhotoUpload(Booth.UserToken, "1003", "Album", "x_").Initialize());
             Assert.Throws<FacebookOAuthException>(() => new FacebookPhotoUpload("token-desconocido", "1001", "Album", "x_").Initialize());
+        }
+
+        [Fact]
+        public void ASignInThatDoesNotAdministerEveryPageEndsWithTheConsoleClosed()
+        {
+            File.WriteAllText(Path.Combine(TestEnvironment.Root, "facebook", "users", "solo-1001.txt"), "1001");
+            List<PhotoType> types = PhotoType.Types;
+            bool messageShown = false;
+            Main console = null;
+            try
+            {
+                Ui.Run(() =>
+                {
+                    Ui.WhenShown<FacebookLoginForm>(login =>
+                    {
+                        Ui.Find<TextBox>(login, "tokenText").Text = "solo-1001";
+                        Ui.Click(login, "okBtn");
+                    });
+                    Ui.WhenShown<Form>(box => { messageShown = true; box.Close(); }, "Error");
+                    console = new Main();
+                    console.Show();
+                    Ui.Pump(() => console.IsDisposed);
+                });
+                Assert.True(messageShown);
+            }
+            finally
+            {
+                Main.I = Booth.Main;
+                PhotoType.Types = types;
+            }
         }
 
         [Fact]

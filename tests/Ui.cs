@@ -66,13 +66,13 @@ namespace valdedor.Tests
             }
         }
 
-        /// <summary>Once a modal window of type T is shown, acts on it once.</summary>
-        public static void WhenShown<T>(Action<T> action) where T : Form
+        /// <summary>Once a modal window of type T (with the given title, if one is given) is shown, acts on it once.</summary>
+        public static void WhenShown<T>(Action<T> action, string title = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal && (title == null || f.Text == title));
                 if (form != null)
                 {
                     timer.Stop();

@@ -236,9 +236,13 @@ namespace valdedor
 			}
 		}
 
+		/// <summary>
+		/// Mono ignores Close on a form that a modal dialog keeps disabled, so the close is posted
+		/// to run once the wait dialog is gone.
+		/// </summary>
 		private void CloseMe()
 		{
-			Close();
+			BeginInvoke(new MethodInvoker(Close));
 		}
 
 		/// <summary>

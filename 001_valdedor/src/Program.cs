@@ -14,7 +14,11 @@ namespace valdedor
             // Both calls must come before the first window is created or they have no effect.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new Main());
+            ApplicationContext context = new ApplicationContext(new Main());
+            // Under Mono, closing the console during the start's dialogs loses the message that
+            // ends the loop; once the start is over, a closed console posts it again.
+            context.MainForm.Load += delegate { if (context.MainForm.IsDisposed) { context.MainForm = null; context.ExitThread(); } };
+            Application.Run(context);
         }
     }
 }
