@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -42,6 +43,43 @@ namespace valdedor.Tests
         }
 
         [Fact]
+        public void WithNoCameraTheStartEndsAfterItsOneMessage()
+        {
+            string cameras = Path.Combine(TestEnvironment.Root, "sin-camaras");
+            Directory.CreateDirectory(cameras);
+            Environment.SetEnvironmentVariable("VALDEDOR_CAMERAS", cameras);
+            int errors = 0;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.Modal && (f.Text.StartsWith("Error") || f is FacebookLoginForm)).ToArray())
+                {
+                    errors++;
+                    box.Close();
+                }
+            };
+            try
+            {
+                Ui.Run(() =>
+                {
+                    closer.Start();
+                    Main console = new Main();
+                    console.Show();
+                    Ui.Pump(() => console.IsDisposed);
+                    Ui.Pump(300);
+                });
+                Assert.Equal(1, errors);
+            }
+            finally
+            {
+                Ui.Run(() => closer.Dispose());
+                Environment.SetEnvironmentVariable("VALDEDOR_CAMERAS", Path.Combine(TestEnvironment.Root, "cameras"));
+                new CameraManager();
+                Main.I = Booth.Main;
+            }
+        }
+
+        [Fact]
         public void CameraDialogAppearsWhenTheSavedCameraIsGoneAndSavesTheChoice()
         {
             Main main = Booth.Main;
@@ -61,6 +99,42 @@ namespace valdedor.Tests
                 Assert.Equal(7, saved.PhotoTime);
                 Config.I.Camera = "camara-a";
                 Config.I.Save();
+
+                // With no camera left the dialog still opens, and OK chooses none.
+                var cameras = CameraManager.I.Cameras;
+                CameraManager.I.Cameras = new System.Collections.Generic.List<Camera>();
+                try
+                {
+                    CameraSelectDlg empty = new CameraSelectDlg();
+                    Ui.Click(empty, "okBtn");
+                    Assert.Null(empty.SelectedCamera);
+                }
+                finally
+                {
+                    CameraManager.I.Cameras = cameras;
+                }
+            });
+        }
+
+        [Fact]
+        public void ACameraWithOnly4By3FormatsIsDrawnAtItsLastFormatsSize()
+        {
+            Ui.Run(() =>
+            {
+                Config.I.Camera = "camara-b";
+                CameraControl control = new CameraControl();
+                try
+                {
+                    control.Init();
+                    Assert.Equal(new[] { 640, 480 }, new[] { CameraControl.CAPTURE_WIDTH, CameraControl.CAPTURE_HEIGHT });
+                }
+                finally
+                {
+                    Config.I.Camera = "camara-a";
+                    CameraControl.CAPTURE_WIDTH = 320;
+                    CameraControl.CAPTURE_HEIGHT = 180;
+                    control.Dispose();
+                }
             });
         }
 
@@ -78,6 +152,13 @@ namespace valdedor.Tests
                 Assert.Equal(Color.White.ToArgb(), composed.GetPixel(450, 50).ToArgb());
                 Assert.Equal(TestEnvironment.Left, Pixel(composed, 100, 300));
                 Assert.Equal(TestEnvironment.Right, Pixel(composed, 800, 590));
+
+                // A smaller size is the caller's own bitmap: the live view keeps its own, and the
+                // next frames leave the caller's alone.
+                Bitmap small = Booth.Camera.createScreenComposed(450, 300);
+                Ui.Pump(200);
+                Assert.Equal(TestEnvironment.Left, Pixel(small, 50, 250));
+                Assert.Equal(900, Ui.Find<PictureBox>(Booth.Camera, "frontBuffer").Image.Width);
 
                 Ui.Click(Booth.Main, "initCaptureBtn");
                 Assert.False(Booth.Camera.IsCapturing);
@@ -150,6 +231,15 @@ namespace valdedor.Tests
                 foreach (CheckBox active in actives)
                     active.Checked = true;
                 Assert.True(Booth.Camera.SpillFilter.Enabled);
+
+                Booth.Camera.SpillFilter.HueShift = 0.25f;
+                Ui.Find<ChromaKeySpillSuppressionControl>(main, "chromaKeySpillSupCtrl").UpdateControls();
+                Assert.Equal(500, Ui.Find<TrackBar>(main, "trackBarHueShift").Value);
+                Booth.Camera.SpillFilter.HueShift = 0;
+
+                // Controls made without a filter are whole and do nothing.
+                new ChromaKeyNewControl(null, "clave").Active = true;
+                new ChromaKeySpillSuppressionControl(null, "derrame").Active = true;
             });
         }
 

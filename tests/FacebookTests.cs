@@ -73,6 +73,8 @@ namespace valdedor.Tests
                     upload.UploadPhoto(photo);
             Assert.Equal(151, upload.ImagesToGo);
             Assert.False(upload.CanShutDown);
+            string photos = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "valdedor\\fotos");
+            Assert.Equal(151, Directory.GetFiles(photos, "lote_*.jpg").Length);
 
             Assert.Equal(FacebookPhotoUpload.Result.Ok, upload.Initialize());
             upload.RequestShutdown();
@@ -82,6 +84,32 @@ namespace valdedor.Tests
 
             string album = "Album lote " + DateTime.Now.ToString("dd/MM/yyyy");
             Assert.Equal(new[] { album + " 1: 150", album + " 2: 1" }, Albums("1002").Where(a => a.StartsWith("Album lote")).ToArray());
+        }
+
+        [Fact]
+        public void APhotoThatCannotBeUploadedIsTriedAgain()
+        {
+            string facebook = Path.Combine(TestEnvironment.Root, "facebook");
+            string page = Path.Combine(facebook, "pages", "1004", "page.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(page));
+            File.WriteAllText(Path.Combine(facebook, "users", "reintento.txt"), "1004");
+            File.WriteAllText(page, "Evento Reintento\ntoken-1004");
+            FacebookPhotoUpload upload = new FacebookPhotoUpload("reintento", "1004", "Album reintento", "reintento_");
+            Assert.Equal(FacebookPhotoUpload.Result.Ok, upload.Initialize());
+
+            // The page's token changes, as when the connection drops: the upload fails and waits.
+            File.WriteAllText(page, "Evento Reintento\ntoken-otro");
+            using (Bitmap photo = new Bitmap(30, 20))
+                upload.UploadPhoto(photo);
+            System.Threading.Thread.Sleep(1500);
+            Assert.False(upload.CanShutDown);
+
+            File.WriteAllText(page, "Evento Reintento\ntoken-1004");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!Directory.Exists(Path.GetDirectoryName(page) + "/albums") && watch.ElapsedMilliseconds < 10000)
+                System.Threading.Thread.Sleep(100);
+            upload.Shutdown();
+            Assert.Equal(new[] { "Album reintento " + DateTime.Now.ToString("dd/MM/yyyy") + " 1: 1" }, Albums("1004"));
         }
     }
 }

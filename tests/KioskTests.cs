@@ -134,6 +134,30 @@ namespace valdedor.Tests
         }
 
         [Fact]
+        public void ASecondCaptureBeforeTheFrameComposesThePhotoOnce()
+        {
+            Ui.Run(() =>
+            {
+                UserForm form = new UserForm(Booth.Main);
+                form.AddCameraControl();
+                FieldInfo handlers = typeof(CameraControl).GetField("NewComposedImage", BindingFlags.NonPublic | BindingFlags.Instance);
+                try
+                {
+                    form.CapturePhoto();
+                    form.CapturePhoto();
+                    Assert.Single(((Delegate)handlers.GetValue(form.CameraCtrl)).GetInvocationList());
+                    Ui.Pump(() => form.PhotoCaptured != null);
+                }
+                finally
+                {
+                    handlers.SetValue(form.CameraCtrl, null);
+                    form.RemoveCameraControl();
+                    form.Dispose();
+                }
+            });
+        }
+
+        [Fact]
         public void SubmitSavesPrintsTheCopiesAndUploadsToTheChosenHalfsPage()
         {
             string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
@@ -213,9 +237,20 @@ namespace valdedor.Tests
         public void MetricsCountPerDayAndKeepAddressesAcrossAReload()
         {
             MetricsCollector metrics = MetricsCollector.I;
-            metrics.AddPhotoTaken();
-            metrics.AddPrintsDone();
-            metrics.AddMail("otra@ejemplo.com");
+            // The metrics folder is made beside the program, whatever the working folder.
+            string workingFolder = Environment.CurrentDirectory;
+            Directory.Delete(Path.GetDirectoryName(metrics.MetricsLocation), true);
+            Environment.CurrentDirectory = TestEnvironment.Root;
+            try
+            {
+                metrics.AddPhotoTaken();
+                metrics.AddPrintsDone();
+                metrics.AddMail("otra@ejemplo.com");
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingFolder;
+            }
             MetricsCollector.MetricsDay today = metrics.Metrics[metrics.Today];
 
             MetricsCollector reloaded = new MetricsCollector();

@@ -151,6 +151,11 @@ namespace valdedor
             {
                 m_composedBitmap.Dispose();
             }
+
+            if (m_processor != null)
+            {
+                m_processor.Deinitialise();
+            }
         }
 
         public FilterChromaKeyNew KeyFilter { get { return m_chromaKeyFilter; } }
@@ -244,11 +249,16 @@ namespace valdedor
                     if (cf.Format4CC == "MJPG")
                     {
                         // When no format is wider than 3:2, the last MJPG format in the list is
-                        // used.
+                        // used, with its size.
                         m_CameraMode = (int)cf.FormatIndex;
 
                         int ww = Convert.ToInt32(cf.Width.ToString());
                         int hh = Convert.ToInt32(cf.Height.ToString());
+                        if (-1 == best)
+                        {
+                            CAPTURE_WIDTH = ww;
+                            CAPTURE_HEIGHT = hh;
+                        }
 
                         float delta = ((float)ww / (float)hh) - ratio;
                         // Only formats wider than 3:2 are accepted; for example 16:9 gives 1.778 -
@@ -508,7 +518,7 @@ namespace valdedor
         {
             Thread.Sleep(2000);
 
-            m_isReady = true;
+            m_isReady = IsCapturing;
         }
 
         public void StartCapture()
@@ -580,25 +590,31 @@ namespace valdedor
         public bool IsReady() { return m_isReady; }
 
         /// <summary>
-        /// Reuses a single bitmap, so each call overwrites the one returned before; it is recreated
-        /// only when the size changes.
+        /// At the control's size it reuses a single bitmap, the one the picture box shows, so each
+        /// such call overwrites the one returned before; it is recreated only when the size
+        /// changes. A size given by the caller gets a new bitmap of its own.
         /// </summary>
         public Bitmap createScreenComposed(int width = 0, int height = 0)
         {
             int w = width == 0 ? frontBuffer.Width : width;
             int h = height == 0 ? frontBuffer.Height : height;
 
-            if (m_composedBitmap == null || m_composedBitmap.Width != w || m_composedBitmap.Height != h)
+            Bitmap composed = m_composedBitmap;
+            if (width != 0 || height != 0)
+            {
+                composed = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+            }
+            else if (m_composedBitmap == null || m_composedBitmap.Width != w || m_composedBitmap.Height != h)
             {
                 if (m_composedBitmap != null)
             {
                 m_composedBitmap.Dispose();
                 m_composedBitmap = null;
             }
-                m_composedBitmap = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+                composed = m_composedBitmap = new Bitmap(w, h, PixelFormat.Format32bppArgb);
             }
 
-            using (Graphics graphics = Graphics.FromImage(m_composedBitmap))
+            using (Graphics graphics = Graphics.FromImage(composed))
             {
                 graphics.Clear(Color.Transparent);
 
@@ -643,7 +659,7 @@ namespace valdedor
                 graphics.Flush();
             }
 
-            return m_composedBitmap;
+            return composed;
         }
 
         private void updateTimer_Tick(object sender, EventArgs e)

@@ -24,7 +24,8 @@ namespace valdedor
             }
             else
             {
-                this.camaraCombo.SelectedIndex = 0;
+                // With no camera the list is empty and stays without a selection.
+                this.camaraCombo.SelectedIndex = this.camaraCombo.Items.Count > 0 ? 0 : -1;
             }
 
             // Config.I.PhotoTime must lie between 1 and 60, the range of the PhotoTime control, or
@@ -46,7 +47,7 @@ namespace valdedor
                     return;
                 }
             }
-            this.camaraCombo.SelectedIndex = 0;
+            this.camaraCombo.SelectedIndex = this.camaraCombo.Items.Count > 0 ? 0 : -1;
         }
 
         private void label1_Click(object sender, EventArgs e)

@@ -55,10 +55,10 @@ namespace valdedor
 
         public ChromaKeyNewControl(RenderHeads.GPUImage.FilterChromaKeyNew chromaKeyFilter, string name)
         {
+            InitializeComponent();
             if (chromaKeyFilter != null)
             {
                 m_filter = chromaKeyFilter;
-                InitializeComponent();
                 UpdateControls();
             }
         }

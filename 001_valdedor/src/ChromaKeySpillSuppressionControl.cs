@@ -34,11 +34,11 @@ namespace valdedor
         }
         public ChromaKeySpillSuppressionControl(FilterChromaKeySpillSuppression chromaKeyFilter, string name)
         {
+            // Controls must exist before UpdateControls writes to them.
+            InitializeComponent();
             if (chromaKeyFilter != null)
             {
                 m_filter = chromaKeyFilter;
-                // Controls must exist before UpdateControls writes to them.
-                InitializeComponent();
                 UpdateControls();
             }
         }
@@ -139,7 +139,8 @@ namespace valdedor
                 trackBarHardness.Value = trackBarHardness.Minimum + (int)(m_filter.EdgeFeather * (trackBarHardness.Maximum - trackBarHardness.Minimum));
 
                 trackBarMinSaturation.Value = trackBarMinSaturation.Minimum + (int)(m_filter.MinSaturation * (trackBarMinSaturation.Maximum - trackBarMinSaturation.Minimum));
-                trackBarHueShift.Value = (int)(m_filter.HueShift * trackBarMinSaturation.Maximum);
+                // The inverse of the bar's handler: a shift of 0.25 on the -1000..1000 bar gives 500.
+                trackBarHueShift.Value = (int)(m_filter.HueShift * (trackBarHueShift.Maximum - trackBarHueShift.Minimum));
                 panelKeyColour.BackColor = m_filter.KeyColour;
                 // Setting Checked raises CheckedChanged only when the value changes, and that
                 // handler writes the same Enabled back to the filter.

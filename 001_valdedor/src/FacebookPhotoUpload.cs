@@ -65,6 +65,7 @@ namespace valdedor
         protected List<FacebookAlbum> albums;
         protected FacebookAlbum currentAlbum;
         protected int currentAlbumNumber;
+        protected int photoNumber;
 
         protected Object sync;
 
@@ -161,7 +162,15 @@ namespace valdedor
         /// </summary>
         protected FacebookAlbum GetOrCreateLastAlbum()
         {
-            albums = FacebookUtil.GetAlbums(fbFanPage, fanPageId, albumName);
+            try
+            {
+                albums = FacebookUtil.GetAlbums(fbFanPage, fanPageId, albumName);
+            }
+            catch (Exception _e)
+            {
+                Log.Print("ERROR: leyendo albums " + _e.Message);
+                return null;
+            }
             FacebookAlbum _album = GetLastAlbum();
             if (_album == null)
                 _album = CreateAlbum(1);
@@ -172,9 +181,9 @@ namespace valdedor
         
         public void UploadPhoto(System.Drawing.Image _image)
         {
-            // The file name has one-second resolution, so two photos taken within the same second
-            // share a name and the later one overwrites the earlier.
-            String _photoPath = Path.Combine(photoFolder, String.Format("{1}{0:ddMMyyHHmmss}.jpg", DateTime.Now, photoBaseName));
+            // The file name has one-second resolution; the photo's number keeps two photos taken
+            // within the same second apart.
+            String _photoPath = Path.Combine(photoFolder, String.Format("{1}{0:ddMMyyHHmmss}_{2}.jpg", DateTime.Now, photoBaseName, ++photoNumber));
             _image.Save(_photoPath, System.Drawing.Imaging.ImageFormat.Jpeg);
             lock (sync)
             {
@@ -203,16 +212,26 @@ namespace valdedor
                 if (_photo != null)
                 {
                     FacebookAlbum _album = GetOrCreateLastAlbum();
+                    bool _uploaded = false;
                     if (_album != null)
                     {
                         Log.Print(String.Format("subiendo de {0}", _photo));
-                        Upload(fbFanPage, _album.Id, _photo);
-                        _album.Count++;
-                        Log.Print(String.Format("hay {0} fotos en el album {1}", _album.Count, _album.Name));
-                        
+                        _uploaded = Upload(fbFanPage, _album.Id, _photo);
+                        if (_uploaded)
+                        {
+                            _album.Count++;
+                            Log.Print(String.Format("hay {0} fotos en el album {1}", _album.Count, _album.Name));
+                        }
                     }
                     else
                         Log.Print("ERROR: no se puede subir la foto a facebook, no hay album disponible, verifique la conexion a internet");
+                    // Until shutdown is asked for, a photo that could not be uploaded goes back in
+                    // the queue and is tried again a second later.
+                    if (!_uploaded && !mustShutDown)
+                    {
+                        lock (sync) images.Enqueue(_photo);
+                        Thread.Sleep(1000);
+                    }
                 }
                 else
                 {
@@ -244,7 +263,7 @@ namespace valdedor
             }
             catch (Exception _e)
             {
-                var _t = _e;
+                Log.Print(String.Format("ERROR: creando album {0}", _e.Message));
                 return null;
             }
         }
@@ -337,6 +356,7 @@ namespace valdedor
             catch (Exception _e)
             {
                 Log.Print( String.Format( "{0} error al subir {1}", _fileName, _e.Message));
+                _ok = false;
             }
             
             return _ok;

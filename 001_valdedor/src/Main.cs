@@ -204,6 +204,12 @@ namespace valdedor
 		{
 			Show();
 			Init();
+			// Init closes the console when there is no camera or none is chosen; the start ends
+			// there.
+			if (IsDisposed)
+			{
+				return;
+			}
 
 			ConnectToFacebook();
 
@@ -308,12 +314,15 @@ namespace valdedor
 
 		private void OnTakePhotoClick(object sender, EventArgs e)
 		{
+			// A click made before the next frame leaves one handler, not one per click.
+			cameraControl.NewComposedImage -= new Action<System.Drawing.Image>(OnTakePhoto);
 			cameraControl.NewComposedImage += new Action<System.Drawing.Image>(OnTakePhoto);
 		}
 
 		private void OnTakePhoto(System.Drawing.Image _image)
 		{
-			cameraControl.createScreenComposed (CameraControl.PHOTO_WIDTH, CameraControl.PHOTO_HEIGHT).Save ("./1.png");
+			using (Bitmap composed = cameraControl.createScreenComposed (CameraControl.PHOTO_WIDTH, CameraControl.PHOTO_HEIGHT))
+				composed.Save ("./1.png");
 		}
 
 		/// <summary>
@@ -358,6 +367,8 @@ namespace valdedor
 
 
 			smtpClient.Send(mail);
+			// Disposing the message also disposes its attachment and the attachment's stream.
+			mail.Dispose();
 			MetricsCollector.I.AddMail(_to);
 		}
 

@@ -154,7 +154,8 @@ namespace valdedor
         {
             if (!File.Exists("metrics "))
             {
-                System.IO.Directory.CreateDirectory("metrics");
+                // The folder of MetricsLocation and MailsLocation, beside the program.
+                System.IO.Directory.CreateDirectory(Settings.I.GetAppPath() + "metrics");
             }
         }
 
@@ -167,29 +168,31 @@ namespace valdedor
             lKeys.Sort();
 
             // Overwrites the file with the full sorted table rather than appending.
-            StreamWriter lWriter = new StreamWriter(this.MetricsLocation);
-            lWriter.WriteLine(this.SanitizeWrite("Fecha") + this.SplitChar.ToString() + this.SanitizeWrite("Fotos Capturadas") + this.SplitChar.ToString() + this.SanitizeWrite("Impresiones"));
-            foreach (string lDate in lKeys)
+            using (StreamWriter lWriter = new StreamWriter(this.MetricsLocation))
             {
-                MetricsDay lDay = this.Metrics[lDate];
-                lWriter.WriteLine(
-                    this.SanitizeWrite(lDate) + this.SplitChar.ToString() +
-                    this.SanitizeWriteInt(lDay.PhotosTaken) + this.SplitChar.ToString() +
-                    this.SanitizeWriteInt(lDay.PrintsDone));
+                lWriter.WriteLine(this.SanitizeWrite("Fecha") + this.SplitChar.ToString() + this.SanitizeWrite("Fotos Capturadas") + this.SplitChar.ToString() + this.SanitizeWrite("Impresiones"));
+                foreach (string lDate in lKeys)
+                {
+                    MetricsDay lDay = this.Metrics[lDate];
+                    lWriter.WriteLine(
+                        this.SanitizeWrite(lDate) + this.SplitChar.ToString() +
+                        this.SanitizeWriteInt(lDay.PhotosTaken) + this.SplitChar.ToString() +
+                        this.SanitizeWriteInt(lDay.PrintsDone));
+                }
             }
-            lWriter.Close();
         }
 
         public void SaveMails()
         {
             CreateMetricsFolder();
 
-            StreamWriter lWriter = new StreamWriter(this.MailsLocation);
-            foreach(string mail in this.Mails)
+            using (StreamWriter lWriter = new StreamWriter(this.MailsLocation))
             {
-                lWriter.WriteLine(this.SanitizeWrite(mail));
+                foreach(string mail in this.Mails)
+                {
+                    lWriter.WriteLine(this.SanitizeWrite(mail));
+                }
             }
-            lWriter.Close();
         }
 
         public void Save()

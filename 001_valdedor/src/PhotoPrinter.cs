@@ -54,6 +54,8 @@ namespace valdedor
                 MessageBox.Show("No se pudo imprimir el documento.\nRevise que la impresora esté configurada correctamente.\nMensaje: "+ _e.Message, "Error",
                              MessageBoxButtons.OK);
             }
+            // The clone is this printer's own; every copy has been drawn by now.
+            m_image.Dispose();
 
         }
 

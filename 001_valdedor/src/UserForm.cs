@@ -268,8 +268,9 @@ namespace valdedor {
 		public void CapturePhoto() {
             shutterPlayer.Play();
 
-			// Composition happens in OnNewComposedImage once the camera raises this event. The
-			// handler is added again on every capture.
+			// Composition happens in OnNewComposedImage once the camera raises this event. A
+			// handler still waiting from an earlier capture is taken off first, so it runs once.
+			cameraControl.NewComposedImage -= OnNewComposedImage;
 			cameraControl.NewComposedImage += OnNewComposedImage;
 		
 			MetricsCollector.I.AddPhotoTaken();

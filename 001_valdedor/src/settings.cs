@@ -163,7 +163,8 @@ namespace valdedor
 
       XmlElement layout = set["layout"];
 
-      DisableAutoAdjust = GetAttrBool(layout, "disableAutoAdjust", false);
+      // Without a layout element the design is centred, as with disableAutoAdjust false.
+      DisableAutoAdjust = layout != null && GetAttrBool(layout, "disableAutoAdjust", false);
       if ( !DisableAutoAdjust )
       {
         // Centres the 1600x900 design: at 1920x1080 the offsets are 160 and 90.

@@ -55,9 +55,9 @@ namespace RenderHeads
 
         public float Current
         {
-            // m_valuesIndex points at the next slot to be written, so right after AddValue this
-            // reads the oldest slot or a still-empty zero, not the newest value.
-            get { return m_values[m_valuesIndex]; }
+            // m_valuesIndex points at the next slot to be written, so the newest value is the slot
+            // before it.
+            get { return m_values[(m_valuesIndex + m_maxSamples - 1) % m_maxSamples]; }
         }
 
         public float[] Values
@@ -83,7 +83,9 @@ namespace RenderHeads
 
         public float StandardDeviation
         {
-            get { return RMS - Average; }
+            // The mean of the squares less the square of the mean; rounding can leave it just
+            // below zero for equal samples.
+            get { return (float)Math.Sqrt(Math.Max(0, RMS * RMS - Average * Average)); }
         }
 
         public float Range
@@ -192,14 +194,14 @@ namespace RenderHeads
         }
 
         /// <summary>
-        /// The whole array is scanned, including unfilled zero slots, so before the buffer is full
-        /// zero can become the minimum or the maximum.
+        /// Only the collected samples are scanned; before the buffer is full they fill the first
+        /// slots.
         /// </summary>
         private void CalculateMinimum()
         {
             m_minimum = float.MaxValue;
 
-            foreach (float sample in m_values)
+            foreach (float sample in m_values.Take(m_totalSamples))
             {
                 m_minimum = Math.Min(m_minimum, sample);
             }
@@ -209,7 +211,7 @@ namespace RenderHeads
         {
             m_maximum = float.MinValue;
 
-            foreach (float sample in m_values)
+            foreach (float sample in m_values.Take(m_totalSamples))
             {
                 m_maximum = Math.Max(m_maximum, sample);
             }
