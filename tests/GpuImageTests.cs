@@ -75,6 +75,22 @@ namespace valdedor.Tests
         }
 
         [Fact]
+        public void ADeviceResetAfterASecondInitialiseStillGivesTheFrame()
+        {
+            ImageProcessor processor = CameraProcessor(2048);
+            List<string> warnings = new List<string>();
+            processor.Initialise(false, 2048, 2048, new Control(), ref warnings);
+            processor.Filters.Add(new FilterChromaKeyNew(processor.Renderer));
+            processor.Renderer.ResetDevice();
+
+            byte[] frame = Frame(64, 48);
+            processor.Start(64, 48, ImageProcessor.SourceFormat.RGBA32, true);
+            processor.UpdateImageData(frame);
+            AssertSamePixels(frame, (Bitmap)processor.GetFinalImage());
+            processor.Deinitialise();
+        }
+
+        [Fact]
         public void FrameOfTheWrongSizeIsIgnored()
         {
             ImageProcessor processor = CameraProcessor(2048);

@@ -68,9 +68,11 @@ namespace RenderHeads.GPUImage
         }
 
         private Texture m_texture;
+        private RenderContext m_renderer;
 
         public FilterYUY2RGB(RenderContext renderer)
         {
+            m_renderer = renderer;
             // The effect comes from an embedded compiled shader resource, so the technique and
             // parameter names below must match names compiled into it.
             m_effect = renderer.CreateEffectFromResource("RenderHeads.GPUImage.Shaders.YUY2_RGB.fxb");
@@ -98,12 +100,14 @@ namespace RenderHeads.GPUImage
         }
 
         /// <summary>
-        /// Only the effect is disposed; the input texture belongs to whoever passed it in.
+        /// Only the effect is disposed; the input texture belongs to whoever passed it in. The
+        /// renderer, which may live on, stops calling this filter on device loss.
         /// </summary>
         public override void Dispose()
         {
             if (m_effect != null)
             {
+                RemoveBasicDeviceLossHandler(m_renderer);
                 m_effect.Dispose();
                 m_effect = null;
             }

@@ -99,14 +99,30 @@ namespace RenderHeads.GPUImage
 			}
 		}
 
+		/// <summary>
+		/// Undoes AddBasicDeviceLossHandler; a filter calls this when it is disposed, so the
+		/// renderer no longer calls into it.
+		/// </summary>
+		protected void RemoveBasicDeviceLossHandler(RenderContext renderer)
+		{
+			renderer.OnDeviceLost -= new RenderContext.BasicDelegate(renderer_OnDeviceLost);
+			renderer.OnDeviceReset -= new RenderContext.BasicDelegate(renderer_OnDeviceReset);
+		}
+
+		/// <summary>
+		/// A filter that was disposed without RemoveBasicDeviceLossHandler has no effect left, and
+		/// there is nothing to tell.
+		/// </summary>
 		protected virtual void renderer_OnDeviceLost()
 		{
-			GetEffect().OnLostDevice();
+			if (GetEffect() != null)
+				GetEffect().OnLostDevice();
 		}
 
 		protected virtual void renderer_OnDeviceReset()
 		{
-			GetEffect().OnResetDevice();
+			if (GetEffect() != null)
+				GetEffect().OnResetDevice();
 		}
 
 		public abstract void Dispose();

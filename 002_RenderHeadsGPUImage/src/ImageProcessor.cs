@@ -220,6 +220,8 @@ namespace RenderHeads.GPUImage
         private void Destroy()
         {
             UnloadGraphicsContent(true);
+            // The preview's content is gone now; Initialise makes a new preview.
+            m_preview = null;
             
             // Disposing an empty list is skipped; a non-empty list is disposed but the same
             // FilterList instance stays in use afterwards.
@@ -441,6 +443,8 @@ namespace RenderHeads.GPUImage
                                 m_mdx.CopyBitmapIntoTexture((Bitmap)m_task.InputImageBitmap, tile.Region, tile.Texture);
                             }
                         }
+                        else if (m_task.InputImageData != null)
+                            UpdateImageData(m_task.InputImageData);
                     }
                     LoadGraphicsContent(false);
 

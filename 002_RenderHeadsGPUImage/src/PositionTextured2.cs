@@ -79,13 +79,13 @@ namespace RenderHeads.GPUImage
 		}
 
 		/// <summary>
-		/// Five floats of 4 bytes each, so 20 bytes.
+		/// Seven floats of 4 bytes each, so 28 bytes.
 		/// </summary>
 		public static int StrideSize
 		{
 			get
 			{
-				return (3 + 2) * sizeof(float);
+				return (3 + 4) * sizeof(float);
 			}
 		}
 

@@ -64,10 +64,14 @@ namespace RenderHeads.GPUImage
 
 				// The checker bitmap is written as BMP into memory. The stream is rewound to 0 so
 				// the texture loader reads from the start.
-				MemoryStream imageStream = new MemoryStream();
-				Resources.checkers.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
-				imageStream.Position = 0;
-				m_textureChecker = m_mdx.LoadTexture(imageStream);
+				// Each read of Resources.checkers is a new bitmap, so it is disposed with the stream.
+				using (MemoryStream imageStream = new MemoryStream())
+				using (System.Drawing.Bitmap checkers = Resources.checkers)
+				{
+					checkers.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
+					imageStream.Position = 0;
+					m_textureChecker = m_mdx.LoadTexture(imageStream);
+				}
 
 				// This is a single texel. When tiled over the whole quad it gives a solid colour.
 				// It is Dynamic so SetBackgroundColor can lock and rewrite it.

@@ -212,6 +212,9 @@ namespace RenderHeads.GPUImage
         public void TestBackBufferGrabSpeed(StreamWriter sw, int width, int height, out float copiesPerSecond,
             out float mbPerSecond, out float msPerCopy)
         {
+            // The grab reads from the back buffer, so it is no larger than that.
+            width = Math.Min(width, m_presentParams.BackBufferWidth);
+            height = Math.Min(height, m_presentParams.BackBufferHeight);
             var bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             // do the test
@@ -409,14 +412,15 @@ namespace RenderHeads.GPUImage
             }
 
             // The float format stays A32B32G32R32F if it matches a D24X8 depth buffer, otherwise
-            // it becomes Unknown and SupportFloatTargets reports false.
+            // A16B16G16R16F is tried, and if that fails too it becomes Unknown and
+            // SupportFloatTargets reports false.
             m_floatTargetFormat = Format.A32B32G32R32F;
             if (
                 !Manager.CheckDepthStencilMatch(m_adapterOrdinal, m_deviceType, Format.X8R8G8B8,
                     m_floatTargetFormat,
                     Format.D24X8))
             {
-                m_floatTargetFormat = Format.A32B32G32R32F;
+                m_floatTargetFormat = Format.A16B16G16R16F;
                 if (
                     !Manager.CheckDepthStencilMatch(m_adapterOrdinal, m_deviceType, Format.X8R8G8B8,
                         m_floatTargetFormat,
@@ -688,7 +692,8 @@ namespace RenderHeads.GPUImage
                 Stream stream = assm.GetManifestResourceStream(name);
 
                 if (stream != null)
-                    return Effect.FromStream(m_device, stream, ShaderFlags.None);
+                    using (stream)
+                        return Effect.FromStream(m_device, stream, ShaderFlags.None);
             }
 
             return null;
