@@ -68,6 +68,10 @@ namespace valdedor.Tests
             Assert.Equal(3, dilate.ApplyTimes);
             dilate.Radius = 0;
             Assert.True(dilate.IsPassThrough);
+
+            FilterFrameBlend frame = new FilterFrameBlend(processor.Renderer);
+            processor.Renderer.ResetDevice();
+            Assert.True(frame.IsPassThrough);
             processor.Deinitialise();
         }
 
@@ -101,6 +105,20 @@ namespace valdedor.Tests
             Assert.Equal(0.25f, wrapped.Values[1], 4);
             Assert.Equal(2f / 3f, clipped.Values[0], 4);
             Assert.Equal(0f, clipped.Values[7]);
+        }
+
+        [Fact]
+        public void MedianWithoutWrapAndVarianceWorkOnTheSamples()
+        {
+            HistogramChannel spike = new HistogramChannel(5);
+            for (int i = 0; i < 4; i++) spike.AddSample(2 / 4f);
+            spike.SmoothMedianFilter(1, false);
+            Assert.Equal(new float[] { 0, 0, 0, 0, 0 }, spike.Values);
+
+            HistogramChannel spread = new HistogramChannel(5);
+            for (int i = 0; i < 2; i++) spread.AddSample(0.25f);
+            for (int i = 0; i < 2; i++) spread.AddSample(0.75f);
+            Assert.Equal(0.04f, spread.GetVariance(), 4);
         }
 
         [Fact]

@@ -65,8 +65,9 @@ namespace RenderHeads.GPUImage
         {
             base.renderer_OnDeviceReset();
             // The recreated texture holds no pixels, so the caller must send the overlay again
-            // through UpdateImage after a reset.
-            m_image = m_renderer.TextureCache.GetTexture((int)m_imageWidth, (int)m_imageHeight, false);
+            // through UpdateImage after a reset. Before SetImageSize there is none to recreate.
+            if (m_imageWidth != 0 && m_imageHeight != 0)
+                m_image = m_renderer.TextureCache.GetTexture((int)m_imageWidth, (int)m_imageHeight, false);
 
         }
 
@@ -74,9 +75,11 @@ namespace RenderHeads.GPUImage
         {
             if (m_effect != null)
             {
+                RemoveBasicDeviceLossHandler(m_renderer);
                 m_effect.Dispose();
                 m_effect = null;
             }
+            m_renderer.TextureCache.ReleaseTexture(ref m_image);
         }
 
         public override void SetInputTexture(Texture texture, float width, float height)

@@ -52,8 +52,14 @@ namespace RenderHeads.GPUImage
 		{
 			if(m_effect != null)
 			{
+				RemoveBasicDeviceLossHandler(m_renderer);
 				m_effect.Dispose();
 				m_effect = null;
+			}
+			if (m_image != null)
+			{
+				m_image.Dispose();
+				m_image = null;
 			}
 		}
 

@@ -67,9 +67,11 @@ namespace RenderHeads.GPUImage
         {
             if (m_effect != null)
             {
+                RemoveBasicDeviceLossHandler(m_renderer);
                 m_effect.Dispose();
                 m_effect = null;
             }
+            m_gaussianBlur.Dispose();
         }
 
         float Saturate(float val)

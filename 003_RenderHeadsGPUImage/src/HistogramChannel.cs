@@ -183,16 +183,18 @@ namespace RenderHeads.GPUImage
                 }
                 else
                 {
+                    // Without wrap, taps past either end are skipped, so an edge window is shorter
+                    // and an even one gives its lower median.
+                    List<float> inside = new List<float>();
                     for (int j = -windowSize; j <= windowSize; j++)
                     {
                         int xi = j + i;
                         if (xi >= 0 && xi < m_buckets.Length)
                         {
-                            float weight = HannWeight(j + windowSize, (windowSize * 2) + 1);
-                            sum += newBuckets[xi] * weight;
-                            weights += weight;
+                            inside.Add(newBuckets[xi]);
                         }
                     }
+                    m_buckets[i] = MedianOdd(inside.ToArray());
                 }
             }
         }
@@ -292,16 +294,19 @@ namespace RenderHeads.GPUImage
             }
         }
 
+        /// <summary>
+        /// The spread of the samples' values about GetMean, each bucket weighted by its count.
+        /// </summary>
         public float GetVariance()
         {
             float mean = GetMean();
             float variance = 0;
             for (int i = 0; i < m_buckets.Length; i++)
             {
-                float diff = (m_buckets[i] - mean);
-                variance += (diff * diff);
+                float diff = (BucketIndexToValue(i) - mean);
+                variance += m_buckets[i] * (diff * diff);
             }
-            float EX2 = variance / m_buckets.Length;
+            float EX2 = variance / m_sampleCount;
             return EX2;
         }
 

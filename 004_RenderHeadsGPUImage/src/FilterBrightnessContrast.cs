@@ -64,12 +64,13 @@ namespace RenderHeads.GPUImage
 
 
 		/// <summary>
-		/// Unlike the other filters, this one registers no device loss handler and sets no Name.
+		/// Unlike the other filters, this one sets no Name.
 		/// </summary>
 		public FilterBrightnessContrast( RenderContext renderer )
 		{
 			// Load the effect from the embedded resources and get handles to all the parameters and techniques.
 			m_effect = renderer.CreateEffectFromResource( "RenderHeads.GPUImage.CoreFilters.Shaders.BrightnessContrast.fxb" );
+			AddBasicDeviceLossHandler( renderer );
 			// Parameter names must match the names in the compiled shader. GetParameter is called
 			// with a null parent, so it looks the names up at the top level of the effect.
 			m_paramTexture						= m_effect.GetParameter( null, "baseTexture" );
