@@ -54,6 +54,7 @@ namespace valdedor.Tests
 
                 Assert.True(player.Update());
                 Assert.False(player.Update());
+                Assert.True(player.IsTopDown);
                 Assert.Equal(CameraRenderer.VideoFormat.Format_RGBA32, player.GetFrameFormat());
                 byte[] frame = player.GetFrameRGBA32();
                 Assert.Equal(640 * 480 * 4, frame.Length);
@@ -75,6 +76,8 @@ namespace valdedor.Tests
                 Assert.Equal(0, player.Width);
                 Assert.Equal(0, player.Height);
                 Assert.False(player.Update());
+                // A repeat dispose, here before the one at the end of using, does nothing.
+                manager.Dispose();
             }
         }
 
@@ -94,6 +97,22 @@ namespace valdedor.Tests
             Assert.Equal(2f, samples.Minimum);
             Assert.Equal(10f, samples.Maximum);
             Assert.Equal(3, samples.CollectedSamples);
+        }
+
+        [Fact]
+        public void ValueSamplesOfAWindowNotYetFullLeaveTheEmptySlotsOut()
+        {
+            ValueSamples positive = new ValueSamples(4);
+            positive.AddValue(2);
+            positive.AddValue(4);
+            Assert.Equal(2f, positive.Minimum);
+            Assert.Equal(4f, positive.Current);
+            Assert.Equal(1f, positive.StandardDeviation, 4);
+
+            ValueSamples negative = new ValueSamples(4);
+            negative.AddValue(-2);
+            negative.AddValue(-4);
+            Assert.Equal(-2f, negative.Maximum);
         }
     }
 }

@@ -137,7 +137,7 @@ namespace RenderHeads.Video.Capture
 
         public unsafe bool IsTopDown()
         {
-            return m_renderer->topDown == 0;
+            return m_renderer->topDown != 0;
         }
         #endregion
 
@@ -208,8 +208,10 @@ namespace RenderHeads.Video.Capture
         #region "helper methods"
         unsafe void FreeCameraGraph()
         {
-            // Capture is stopped before the format helper and then the graph are released.
-            StopCapturing();
+            // Capture is stopped before the format helper and then the graph are released; a repeat
+            // call finds the graph already gone.
+            if (m_graph != null)
+                StopCapturing();
 
             if (m_formatHelper != null)
             {
@@ -258,6 +260,8 @@ namespace RenderHeads.Video.Capture
                 {
                     // A format is applied only for a non-negative index, and before the memory
                     // renderer is obtained. A negative index keeps the device's current format.
+                    if (m_formatHelper != null)
+                        m_formatHelper->Release();
                     m_formatHelper = m_graph->GetCameraFormatHelper(device);
                     m_formatHelper->SetFormat(formatIndex);
                 }

@@ -168,8 +168,10 @@ public unsafe struct DSMemoryRenderer
         Size size = device.Sizes[device.FormatIndex];
         State state = new State { Device = device, Width = size.Width, Height = size.Height };
         state.Buffer = Marshal.AllocHGlobal(size.Width * size.Height * 4);
-        // topDown stays 0: the rows are delivered top-down, which the managed side reads as IsTopDown.
-        return NativeObjects.Create<DSMemoryRenderer>(state);
+        DSMemoryRenderer* renderer = NativeObjects.Create<DSMemoryRenderer>(state);
+        // The rows are delivered top-down.
+        renderer->topDown = 1;
+        return renderer;
     }
 
     /// <summary>Scales the device's image into the buffer; from then on frames arrive.</summary>
