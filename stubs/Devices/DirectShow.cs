@@ -212,7 +212,9 @@ public unsafe struct MultiVideoCaptureDSGraph
     class State
     {
         public readonly List<IntPtr> Renderers = new List<IntPtr>();
-        public Timer Clock;
+        // The camera's own clock thread, as a device delivers frames on its own thread.
+        public Thread Clock;
+        public ManualResetEvent Stop;
     }
 
     State Graph { get { return (State)NativeObjects.Get(m_handle); } }
@@ -243,12 +245,17 @@ public unsafe struct MultiVideoCaptureDSGraph
         StopCapturing();
         foreach (IntPtr renderer in graph.Renderers)
             ((DSMemoryRenderer*)renderer)->Start();
-        graph.Clock = new Timer(_ =>
+        ManualResetEvent stop = graph.Stop = new ManualResetEvent(false);
+        graph.Clock = new Thread(() =>
         {
-            lock (graph.Renderers)
-                foreach (IntPtr renderer in graph.Renderers)
-                    Interlocked.Increment(ref ((DSMemoryRenderer*)renderer)->lastFrameRendered);
-        }, null, 0, 33);
+            do
+            {
+                lock (graph.Renderers)
+                    foreach (IntPtr renderer in graph.Renderers)
+                        Interlocked.Increment(ref ((DSMemoryRenderer*)renderer)->lastFrameRendered);
+            } while (!stop.WaitOne(33));
+        }) { IsBackground = true };
+        graph.Clock.Start();
     }
 
     public void StopCapturing()
@@ -256,7 +263,9 @@ public unsafe struct MultiVideoCaptureDSGraph
         State graph = Graph;
         if (graph.Clock != null)
         {
-            graph.Clock.Dispose();
+            graph.Stop.Set();
+            graph.Clock.Join();
+            graph.Stop.Dispose();
             graph.Clock = null;
         }
     }
