@@ -119,6 +119,7 @@ namespace valdedor.Tests
         [Fact]
         public void ACameraWithOnly4By3FormatsIsDrawnAtItsLastFormatsSize()
         {
+            Assert.NotNull(Booth.Main);
             Ui.Run(() =>
             {
                 Config.I.Camera = "camara-b";

@@ -18,6 +18,8 @@ namespace valdedor.Tests
         public KioskTests()
         {
             Assert.NotNull(Booth.Main);
+            // As the console does when it opens the kiosk, its test capture is stopped first.
+            Ui.Run(() => { if (Booth.Camera.IsCapturing) Ui.Click(Booth.Main, "initCaptureBtn"); });
         }
 
         static Screen.Id Current(UserForm form)
