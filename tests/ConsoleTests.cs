@@ -301,7 +301,7 @@ namespace valdedor.Tests
                     Ui.Find<CheckBox>(dlg, "photoRotate").Checked = true;
                     Ui.Click(dlg, "okBtn");
                 });
-                Ui.Click(Booth.Main, "button1");
+                Ui.Click(Booth.Main, "SelectPrinter2");
 
                 Config saved = SavedConfig();
                 Assert.Equal(new[] { 140, 5, 1 }, new[] { saved.Printer2.PhotoWidth, saved.Printer2.PhotoX, saved.Printer2.PhotoRotate });

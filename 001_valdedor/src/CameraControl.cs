@@ -234,9 +234,9 @@ namespace valdedor
         /// Chooses the MJPG format whose aspect ratio is closest above the 3:2 photo ratio and
         /// stores its size in CAPTURE_WIDTH and CAPTURE_HEIGHT.
         /// </summary>
-        private void GetCamperaMode(string name)
+        private void GetCameraMode(string name)
         {
-            float ratio = (float) PHOTO_WIDTH_FULL / (float) PHOTO_HEIGHT_FULL;
+            float ratio = (float)PHOTO_WIDTH_FULL / PHOTO_HEIGHT_FULL;
             float maximo = 10000000000f;
 
             int best = -1;
@@ -252,15 +252,15 @@ namespace valdedor
                         // used, with its size.
                         m_CameraMode = (int)cf.FormatIndex;
 
-                        int ww = Convert.ToInt32(cf.Width.ToString());
-                        int hh = Convert.ToInt32(cf.Height.ToString());
+                        int ww = Convert.ToInt32(cf.Width);
+                        int hh = Convert.ToInt32(cf.Height);
                         if (-1 == best)
                         {
                             CAPTURE_WIDTH = ww;
                             CAPTURE_HEIGHT = hh;
                         }
 
-                        float delta = ((float)ww / (float)hh) - ratio;
+                        float delta = ((float)ww / hh) - ratio;
                         // Only formats wider than 3:2 are accepted; for example 16:9 gives 1.778 -
                         // 1.5 = 0.278.
                         if ((delta > 0) && (delta <= maximo))
@@ -285,9 +285,6 @@ namespace valdedor
             {
                 MessageBox.Show("Verifique que su cámara esté conectada", "Cámara no encontrada");
             }
-
-            cam = null;
-            
         }
 
         private void BuildCameraMenu()
@@ -297,7 +294,7 @@ namespace valdedor
             if ((Config.I != null) && (Config.I.Camera != null))
             {
                 m_CameraName = Config.I.Camera;
-                GetCamperaMode(m_CameraName);
+                GetCameraMode(m_CameraName);
             }
             else
             {
@@ -310,7 +307,7 @@ namespace valdedor
                     foreach (string source in videoSources)
                     {
                         m_CameraName = source;
-                        GetCamperaMode(source);
+                        GetCameraMode(source);
                     }
 
                     m_cameraManager.StopCapturing();
@@ -477,10 +474,8 @@ namespace valdedor
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string aux = e.ToString();
-                
                 MessageBox.Show("Error al inicializar la cámara.\nVerifique que esté bien conectada y vuelva a abrir el programa.", "Error falta: programa en proceso de cierre.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
                 Main.I.Close();
@@ -623,7 +618,7 @@ namespace valdedor
                 // The camera image is scaled to the full width and kept in its aspect; for example
                 // a width of 900 at 1280x720 gives a height of 506, drawn at the bottom starting
                 // at y 94.
-                int hh = (int)(CameraControl.CAPTURE_HEIGHT * ((float)w / (float)CameraControl.CAPTURE_WIDTH));
+                int hh = (int)(CameraControl.CAPTURE_HEIGHT * ((float)w / CameraControl.CAPTURE_WIDTH));
             
                 int top = h - hh;
 

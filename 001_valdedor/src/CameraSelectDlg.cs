@@ -30,7 +30,7 @@ namespace valdedor
 
             // Config.I.PhotoTime must lie between 1 and 60, the range of the PhotoTime control, or
             // setting Value throws.
-            this.PhotoTime.Value = (decimal)Config.I.PhotoTime;
+            this.PhotoTime.Value = Config.I.PhotoTime;
         }
 
         /// <summary>

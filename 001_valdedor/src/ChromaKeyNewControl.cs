@@ -131,7 +131,7 @@ namespace valdedor
         {
             if (m_filter != null)
             {
-                ((RenderHeads.GPUImage.ImageFilter)m_filter).Enabled = checkActive.Checked;
+                m_filter.Enabled = checkActive.Checked;
                 SetControlsEnabled(checkActive.Checked);
             }
         }
@@ -145,25 +145,25 @@ namespace valdedor
             if (m_filter != null)
             {
                 float hue, sat, val;
-                RenderHeads.GPUImage.Utility.RGB2HSV((float)m_filter.KeyColour.R / 255.0f, (float)m_filter.KeyColour.G / 255.0f, (float)m_filter.KeyColour.B / 255.0f, out hue, out sat, out val);
+                RenderHeads.GPUImage.Utility.RGB2HSV(m_filter.KeyColour.R / 255.0f, m_filter.KeyColour.G / 255.0f, m_filter.KeyColour.B / 255.0f, out hue, out sat, out val);
                 trackBarHue.Value = (int)hue;
                 // This is the inverse of the Scroll mapping, truncated: 0.2507 becomes 250.
-                trackBarHueThreshold.Value = (int)trackBarHueThreshold.Minimum + (int)(m_filter.HueDistance * (trackBarHueThreshold.Maximum - trackBarHueThreshold.Minimum));
-                trackBarHueSoftness.Value = (int)trackBarHueSoftness.Minimum + (int)(m_filter.HueFeather * (trackBarHueSoftness.Maximum - trackBarHueSoftness.Minimum));
-                trackBarSatThreshold.Value = (int)trackBarSatThreshold.Minimum + (int)(m_filter.SaturationDistance * (trackBarSatThreshold.Maximum - trackBarSatThreshold.Minimum));
-                trackBarSatSoftness.Value = (int)trackBarSatSoftness.Minimum+ (int)(m_filter.SaturationFeather * (trackBarSatSoftness.Maximum - trackBarSatSoftness.Minimum));
-                trackBarBrightnessThreshold.Value = (int)trackBarBrightnessThreshold.Minimum + (int)(m_filter.ValueDistance * (trackBarBrightnessThreshold.Maximum - trackBarBrightnessThreshold.Minimum));
-                trackBarBrightnessSoftness.Value = (int)trackBarBrightnessSoftness.Minimum+ (int)(m_filter.ValueFeather * (trackBarBrightnessSoftness.Maximum - trackBarBrightnessSoftness.Minimum));
+                trackBarHueThreshold.Value = trackBarHueThreshold.Minimum + (int)(m_filter.HueDistance * (trackBarHueThreshold.Maximum - trackBarHueThreshold.Minimum));
+                trackBarHueSoftness.Value = trackBarHueSoftness.Minimum + (int)(m_filter.HueFeather * (trackBarHueSoftness.Maximum - trackBarHueSoftness.Minimum));
+                trackBarSatThreshold.Value = trackBarSatThreshold.Minimum + (int)(m_filter.SaturationDistance * (trackBarSatThreshold.Maximum - trackBarSatThreshold.Minimum));
+                trackBarSatSoftness.Value = trackBarSatSoftness.Minimum + (int)(m_filter.SaturationFeather * (trackBarSatSoftness.Maximum - trackBarSatSoftness.Minimum));
+                trackBarBrightnessThreshold.Value = trackBarBrightnessThreshold.Minimum + (int)(m_filter.ValueDistance * (trackBarBrightnessThreshold.Maximum - trackBarBrightnessThreshold.Minimum));
+                trackBarBrightnessSoftness.Value = trackBarBrightnessSoftness.Minimum + (int)(m_filter.ValueFeather * (trackBarBrightnessSoftness.Maximum - trackBarBrightnessSoftness.Minimum));
 
                 panelKeyColour.BackColor = m_filter.KeyColour;
                 // If Checked changes, CheckedChanged fires and writes the same Enabled value back
                 // to the filter.
-                checkActive.Checked = ((RenderHeads.GPUImage.ImageFilter)m_filter).Enabled;
-                SetControlsEnabled(((RenderHeads.GPUImage.ImageFilter)m_filter).Enabled);
+                checkActive.Checked = m_filter.Enabled;
+                SetControlsEnabled(m_filter.Enabled);
                 
                 // A pass-through filter hides the settings area, and buttonShowHide can show it
                 // again.
-                if (((RenderHeads.GPUImage.ImageFilter)m_filter).IsPassThrough)
+                if (m_filter.IsPassThrough)
                     this.flowMain.Visible = false;
             }
         }

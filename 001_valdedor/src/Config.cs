@@ -40,8 +40,8 @@ namespace valdedor
             if (I == null)
             {
                 // The constructor assigns I = this, which is what makes the I.Load() call below
-                // reach this instance even though c itself is never used.
-                Config c = new Config();
+                // reach the new instance.
+                new Config();
                 I.Load();
             }
         }
@@ -203,9 +203,8 @@ namespace valdedor
                 Crop = GetAttrInt(configElem, "Crop", 0);
                 RCrop = GetAttrInt(configElem, "RCrop", 0);
             }
-            catch (Exception _e)
+            catch (Exception)
             {
-                var _t = _e;
             }
         }
         /// <summary>

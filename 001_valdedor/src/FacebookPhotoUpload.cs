@@ -34,9 +34,8 @@ namespace valdedor
                 // "count" key is absent, Count falls back to 0.
                 Count = (int )(Int64 )_data["count"];
             }
-            catch (Exception _e) 
+            catch (Exception)
             {
-                var _t = _e;
                 Count = 0;
             }
         }
@@ -73,7 +72,7 @@ namespace valdedor
         protected Queue<String> images;
         protected Thread uploadThread;
         protected bool mustShutDown;
-        protected bool shuttedDown;
+        protected bool hasShutDown;
 
         /// <summary>
         /// Number of photos that have been queued but not yet taken by the worker. The photo
@@ -104,7 +103,7 @@ namespace valdedor
             currentAlbumNumber = 0;
             photoFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                     "valdedor\\fotos");
-            shuttedDown = false;
+            hasShutDown = false;
             Directory.CreateDirectory(photoFolder);
         }
         public bool CanShutDown
@@ -124,7 +123,7 @@ namespace valdedor
         public Result Initialize()
         {
             
-             fanPageAccessToken = GetOjbectAccessTokenById(fanPageId);
+             fanPageAccessToken = GetObjectAccessTokenById(fanPageId);
              if (fanPageAccessToken == null)
                  return Result.NoFanPageAdmin;
              fbFanPage = new FacebookClient(fanPageAccessToken);
@@ -238,7 +237,7 @@ namespace valdedor
                     Thread.Sleep(1000);
                 }
             } while (!mustShutDown || _keepTrying); //seguir hasta que nos apaguen y hasta que no quede trabajo por hacer
-            shuttedDown = true;
+            hasShutDown = true;
         }
 
         private FacebookAlbum CreateAlbum(int _number)
@@ -300,7 +299,7 @@ namespace valdedor
             }
             return _last;
         }
-        private String GetOjbectAccessTokenByName(String _name)
+        private String GetObjectAccessTokenByName(String _name)
         {
             var result = (IDictionary<string, object>)fb.Get("/me/accounts");
             var data = (IList<object>)result["data"];
@@ -316,14 +315,14 @@ namespace valdedor
 
         public bool VerifyAccess()
         {
-            return GetOjbectAccessTokenById(fanPageId) != null;
+            return GetObjectAccessTokenById(fanPageId) != null;
         }
 
         /// <summary>
         /// Looks up the page among the user's /me/accounts entries and returns that page's own
         /// access token, or null if it is not listed.
         /// </summary>
-        private String GetOjbectAccessTokenById(String _id)
+        private String GetObjectAccessTokenById(String _id)
         {
             var result = (IDictionary<string, object>)fb.Get("/me/accounts");
             var data = (IList<object>)result["data"];

@@ -18,12 +18,12 @@ namespace valdedor
         /// </summary>
         public static List<FacebookAlbum> GetAlbums(FacebookClient _fbc, String _id, String _nameFilter)
         {
-            List<FacebookAlbum> _as1 = GetAlbums(_fbc, _id);
-            List<FacebookAlbum> _as2 = new List<FacebookAlbum>();
-            foreach (FacebookAlbum _a in _as1)
+            List<FacebookAlbum> _all = GetAlbums(_fbc, _id);
+            List<FacebookAlbum> _matching = new List<FacebookAlbum>();
+            foreach (FacebookAlbum _a in _all)
                 if (_a.Name.Contains(_nameFilter))
-                    _as2.Add(_a);
-            return _as2;
+                    _matching.Add(_a);
+            return _matching;
         }
 
         /// <summary>
@@ -52,9 +52,8 @@ namespace valdedor
                 var _result = (IDictionary<string, object>)_fbc.Post("/" + _id + "/albums", _parameters);
                 return (String)_result["id"];
             }
-            catch (Exception _e)
+            catch (Exception)
             {
-                var _t = _e;
                 return null;
             }
         }

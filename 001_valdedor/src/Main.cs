@@ -33,17 +33,17 @@ namespace valdedor
 		private SplitContainer mainSplit;
         private NumericUpDown PrintScale;
         private ChromaKeyNewControl chromaKeyCtrl;
-        private Label label4;
-        private SplitContainer splitContainer1;
+        private Label labelPrintScale;
+        private SplitContainer cameraLogSplit;
         private CameraControl cameraControl;
         private ListBox LogList;
-        private Button button1;
+        private Button SelectPrinter2;
         private Button takePhotoBtn;
-        private Label label3;
+        private Label labelConfig;
         private Button initCaptureBtn;
-        private Label label2;
+        private Label labelMode;
         private Button NextPhoto;
-        private Label label1;
+        private Label labelCameraTest;
         private Button SelectCamera;
         private Button SelectPrinter;
         private Button UserMode;
@@ -51,9 +51,9 @@ namespace valdedor
 		private Button btnChromaConfigSave;
 		private Button btnLoadChromaConfig;
 		private Button btnConfigCamera;
-		private Label label6;
+		private Label labelRCrop;
 		private NumericUpDown ChromaRCrop;
-		private Label label5;
+		private Label labelCrop;
 		private NumericUpDown ChromaCrop;
 
 		public Main()
@@ -129,7 +129,7 @@ namespace valdedor
 			smtpClient = new SmtpClient();
 			// Setting Value fires OnPrintScaleChange, which writes the config back once at
 			// startup.
-			PrintScale.Value = (decimal)Config.I.PrintScale;
+			PrintScale.Value = Config.I.PrintScale;
 		}
 
 		public ChromaKeyNewControl ChromaKeyCtrl()
@@ -678,9 +678,9 @@ namespace valdedor
 		private void InitializeComponent()
 		{
 			this.mainSplit = new System.Windows.Forms.SplitContainer();
-			this.label6 = new System.Windows.Forms.Label();
+			this.labelRCrop = new System.Windows.Forms.Label();
 			this.ChromaRCrop = new System.Windows.Forms.NumericUpDown();
-			this.label5 = new System.Windows.Forms.Label();
+			this.labelCrop = new System.Windows.Forms.Label();
 			this.ChromaCrop = new System.Windows.Forms.NumericUpDown();
 			this.btnConfigCamera = new System.Windows.Forms.Button();
 			this.btnLoadChromaConfig = new System.Windows.Forms.Button();
@@ -688,17 +688,17 @@ namespace valdedor
 			this.btnChromaConfigSave = new System.Windows.Forms.Button();
 			this.chromaKeySpillSupCtrl = new valdedor.ChromaKeySpillSuppressionControl();
 			this.PrintScale = new System.Windows.Forms.NumericUpDown();
-			this.label4 = new System.Windows.Forms.Label();
-			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
+			this.labelPrintScale = new System.Windows.Forms.Label();
+			this.cameraLogSplit = new System.Windows.Forms.SplitContainer();
 			this.cameraControl = new valdedor.CameraControl();
 			this.LogList = new System.Windows.Forms.ListBox();
-			this.button1 = new System.Windows.Forms.Button();
+			this.SelectPrinter2 = new System.Windows.Forms.Button();
 			this.takePhotoBtn = new System.Windows.Forms.Button();
-			this.label3 = new System.Windows.Forms.Label();
+			this.labelConfig = new System.Windows.Forms.Label();
 			this.initCaptureBtn = new System.Windows.Forms.Button();
-			this.label2 = new System.Windows.Forms.Label();
+			this.labelMode = new System.Windows.Forms.Label();
 			this.NextPhoto = new System.Windows.Forms.Button();
-			this.label1 = new System.Windows.Forms.Label();
+			this.labelCameraTest = new System.Windows.Forms.Label();
 			this.SelectCamera = new System.Windows.Forms.Button();
 			this.SelectPrinter = new System.Windows.Forms.Button();
 			this.UserMode = new System.Windows.Forms.Button();
@@ -708,10 +708,10 @@ namespace valdedor
 			((System.ComponentModel.ISupportInitialize)(this.ChromaRCrop)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.ChromaCrop)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.PrintScale)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
-			this.splitContainer1.Panel1.SuspendLayout();
-			this.splitContainer1.Panel2.SuspendLayout();
-			this.splitContainer1.SuspendLayout();
+			((System.ComponentModel.ISupportInitialize)(this.cameraLogSplit)).BeginInit();
+			this.cameraLogSplit.Panel1.SuspendLayout();
+			this.cameraLogSplit.Panel2.SuspendLayout();
+			this.cameraLogSplit.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// mainSplit
@@ -725,9 +725,9 @@ namespace valdedor
 			// 
 			// mainSplit.Panel1
 			// 
-			this.mainSplit.Panel1.Controls.Add(this.label6);
+			this.mainSplit.Panel1.Controls.Add(this.labelRCrop);
 			this.mainSplit.Panel1.Controls.Add(this.ChromaRCrop);
-			this.mainSplit.Panel1.Controls.Add(this.label5);
+			this.mainSplit.Panel1.Controls.Add(this.labelCrop);
 			this.mainSplit.Panel1.Controls.Add(this.ChromaCrop);
 			this.mainSplit.Panel1.Controls.Add(this.btnConfigCamera);
 			this.mainSplit.Panel1.Controls.Add(this.btnLoadChromaConfig);
@@ -735,15 +735,15 @@ namespace valdedor
 			this.mainSplit.Panel1.Controls.Add(this.btnChromaConfigSave);
 			this.mainSplit.Panel1.Controls.Add(this.chromaKeySpillSupCtrl);
 			this.mainSplit.Panel1.Controls.Add(this.PrintScale);
-			this.mainSplit.Panel1.Controls.Add(this.label4);
-			this.mainSplit.Panel1.Controls.Add(this.splitContainer1);
-			this.mainSplit.Panel1.Controls.Add(this.button1);
+			this.mainSplit.Panel1.Controls.Add(this.labelPrintScale);
+			this.mainSplit.Panel1.Controls.Add(this.cameraLogSplit);
+			this.mainSplit.Panel1.Controls.Add(this.SelectPrinter2);
 			this.mainSplit.Panel1.Controls.Add(this.takePhotoBtn);
-			this.mainSplit.Panel1.Controls.Add(this.label3);
+			this.mainSplit.Panel1.Controls.Add(this.labelConfig);
 			this.mainSplit.Panel1.Controls.Add(this.initCaptureBtn);
-			this.mainSplit.Panel1.Controls.Add(this.label2);
+			this.mainSplit.Panel1.Controls.Add(this.labelMode);
 			this.mainSplit.Panel1.Controls.Add(this.NextPhoto);
-			this.mainSplit.Panel1.Controls.Add(this.label1);
+			this.mainSplit.Panel1.Controls.Add(this.labelCameraTest);
 			this.mainSplit.Panel1.Controls.Add(this.SelectCamera);
 			this.mainSplit.Panel1.Controls.Add(this.SelectPrinter);
 			this.mainSplit.Panel1.Controls.Add(this.UserMode);
@@ -756,14 +756,14 @@ namespace valdedor
 			this.mainSplit.SplitterWidth = 1;
 			this.mainSplit.TabIndex = 0;
 			// 
-			// label6
+			// labelRCrop
 			// 
-			this.label6.AutoSize = true;
-			this.label6.Location = new System.Drawing.Point(937, 183);
-			this.label6.Name = "label6";
-			this.label6.Size = new System.Drawing.Size(40, 13);
-			this.label6.TabIndex = 21;
-			this.label6.Text = "RCrop:";
+			this.labelRCrop.AutoSize = true;
+			this.labelRCrop.Location = new System.Drawing.Point(937, 183);
+			this.labelRCrop.Name = "labelRCrop";
+			this.labelRCrop.Size = new System.Drawing.Size(40, 13);
+			this.labelRCrop.TabIndex = 21;
+			this.labelRCrop.Text = "RCrop:";
 			// 
 			// ChromaRCrop
 			// 
@@ -778,14 +778,14 @@ namespace valdedor
 			this.ChromaRCrop.TabIndex = 20;
 			this.ChromaRCrop.ValueChanged += new System.EventHandler(this.ChromaRCrop_ValueChanged);
 			// 
-			// label5
+			// labelCrop
 			// 
-			this.label5.AutoSize = true;
-			this.label5.Location = new System.Drawing.Point(937, 159);
-			this.label5.Name = "label5";
-			this.label5.Size = new System.Drawing.Size(32, 13);
-			this.label5.TabIndex = 19;
-			this.label5.Text = "Crop:";
+			this.labelCrop.AutoSize = true;
+			this.labelCrop.Location = new System.Drawing.Point(937, 159);
+			this.labelCrop.Name = "labelCrop";
+			this.labelCrop.Size = new System.Drawing.Size(32, 13);
+			this.labelCrop.TabIndex = 19;
+			this.labelCrop.Text = "Crop:";
 			// 
 			// ChromaCrop
 			// 
@@ -873,35 +873,35 @@ namespace valdedor
             0});
 			this.PrintScale.ValueChanged += new System.EventHandler(this.OnPrintScaleChange);
 			// 
-			// label4
+			// labelPrintScale
 			// 
-			this.label4.AutoSize = true;
-			this.label4.Location = new System.Drawing.Point(937, 137);
-			this.label4.Name = "label4";
-			this.label4.Size = new System.Drawing.Size(61, 13);
-			this.label4.TabIndex = 11;
-			this.label4.Text = "Print Scale:";
+			this.labelPrintScale.AutoSize = true;
+			this.labelPrintScale.Location = new System.Drawing.Point(937, 137);
+			this.labelPrintScale.Name = "labelPrintScale";
+			this.labelPrintScale.Size = new System.Drawing.Size(61, 13);
+			this.labelPrintScale.TabIndex = 11;
+			this.labelPrintScale.Text = "Print Scale:";
 			// 
-			// splitContainer1
+			// cameraLogSplit
 			// 
-			this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Left;
-			this.splitContainer1.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
-			this.splitContainer1.IsSplitterFixed = true;
-			this.splitContainer1.Location = new System.Drawing.Point(0, 0);
-			this.splitContainer1.Margin = new System.Windows.Forms.Padding(0);
-			this.splitContainer1.Name = "splitContainer1";
-			this.splitContainer1.Orientation = System.Windows.Forms.Orientation.Horizontal;
+			this.cameraLogSplit.Dock = System.Windows.Forms.DockStyle.Left;
+			this.cameraLogSplit.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
+			this.cameraLogSplit.IsSplitterFixed = true;
+			this.cameraLogSplit.Location = new System.Drawing.Point(0, 0);
+			this.cameraLogSplit.Margin = new System.Windows.Forms.Padding(0);
+			this.cameraLogSplit.Name = "cameraLogSplit";
+			this.cameraLogSplit.Orientation = System.Windows.Forms.Orientation.Horizontal;
 			// 
-			// splitContainer1.Panel1
+			// cameraLogSplit.Panel1
 			// 
-			this.splitContainer1.Panel1.Controls.Add(this.cameraControl);
+			this.cameraLogSplit.Panel1.Controls.Add(this.cameraControl);
 			// 
-			// splitContainer1.Panel2
+			// cameraLogSplit.Panel2
 			// 
-			this.splitContainer1.Panel2.Controls.Add(this.LogList);
-			this.splitContainer1.Size = new System.Drawing.Size(900, 770);
-			this.splitContainer1.SplitterDistance = 600;
-			this.splitContainer1.TabIndex = 1;
+			this.cameraLogSplit.Panel2.Controls.Add(this.LogList);
+			this.cameraLogSplit.Size = new System.Drawing.Size(900, 770);
+			this.cameraLogSplit.SplitterDistance = 600;
+			this.cameraLogSplit.TabIndex = 1;
 			// 
 			// cameraControl
 			// 
@@ -926,15 +926,15 @@ namespace valdedor
 			this.LogList.Size = new System.Drawing.Size(900, 166);
 			this.LogList.TabIndex = 0;
 			// 
-			// button1
+			// SelectPrinter2
 			// 
-			this.button1.Location = new System.Drawing.Point(1004, 55);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(74, 37);
-			this.button1.TabIndex = 10;
-			this.button1.Text = "Configurar Impresora 2";
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.SelectPrinter2_Click);
+			this.SelectPrinter2.Location = new System.Drawing.Point(1004, 55);
+			this.SelectPrinter2.Name = "SelectPrinter2";
+			this.SelectPrinter2.Size = new System.Drawing.Size(74, 37);
+			this.SelectPrinter2.TabIndex = 10;
+			this.SelectPrinter2.Text = "Configurar Impresora 2";
+			this.SelectPrinter2.UseVisualStyleBackColor = true;
+			this.SelectPrinter2.Click += new System.EventHandler(this.SelectPrinter2_Click);
 			// 
 			// takePhotoBtn
 			// 
@@ -947,15 +947,15 @@ namespace valdedor
 			this.takePhotoBtn.UseVisualStyleBackColor = true;
 			this.takePhotoBtn.Click += new System.EventHandler(this.OnTakePhotoClick);
 			// 
-			// label3
+			// labelConfig
 			// 
-			this.label3.AutoSize = true;
-			this.label3.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.label3.Location = new System.Drawing.Point(966, 39);
-			this.label3.Name = "label3";
-			this.label3.Size = new System.Drawing.Size(85, 13);
-			this.label3.TabIndex = 9;
-			this.label3.Text = "Configuracion";
+			this.labelConfig.AutoSize = true;
+			this.labelConfig.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.labelConfig.Location = new System.Drawing.Point(966, 39);
+			this.labelConfig.Name = "labelConfig";
+			this.labelConfig.Size = new System.Drawing.Size(85, 13);
+			this.labelConfig.TabIndex = 9;
+			this.labelConfig.Text = "Configuracion";
 			// 
 			// initCaptureBtn
 			// 
@@ -967,15 +967,15 @@ namespace valdedor
 			this.initCaptureBtn.UseVisualStyleBackColor = true;
 			this.initCaptureBtn.Click += new System.EventHandler(this.OnInitCaptureClick);
 			// 
-			// label2
+			// labelMode
 			// 
-			this.label2.AutoSize = true;
-			this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.label2.Location = new System.Drawing.Point(986, 0);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(38, 13);
-			this.label2.TabIndex = 8;
-			this.label2.Text = "Modo";
+			this.labelMode.AutoSize = true;
+			this.labelMode.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.labelMode.Location = new System.Drawing.Point(986, 0);
+			this.labelMode.Name = "labelMode";
+			this.labelMode.Size = new System.Drawing.Size(38, 13);
+			this.labelMode.TabIndex = 8;
+			this.labelMode.Text = "Modo";
 			// 
 			// NextPhoto
 			// 
@@ -987,15 +987,15 @@ namespace valdedor
 			this.NextPhoto.UseVisualStyleBackColor = true;
 			this.NextPhoto.Click += new System.EventHandler(this.NextPhoto_Click);
 			// 
-			// label1
+			// labelCameraTest
 			// 
-			this.label1.AutoSize = true;
-			this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.label1.Location = new System.Drawing.Point(959, 209);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(93, 13);
-			this.label1.TabIndex = 7;
-			this.label1.Text = "Prueba Camara";
+			this.labelCameraTest.AutoSize = true;
+			this.labelCameraTest.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.labelCameraTest.Location = new System.Drawing.Point(959, 209);
+			this.labelCameraTest.Name = "labelCameraTest";
+			this.labelCameraTest.Size = new System.Drawing.Size(93, 13);
+			this.labelCameraTest.TabIndex = 7;
+			this.labelCameraTest.Text = "Prueba Camara";
 			// 
 			// SelectCamera
 			// 
@@ -1046,10 +1046,10 @@ namespace valdedor
 			((System.ComponentModel.ISupportInitialize)(this.ChromaRCrop)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.ChromaCrop)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.PrintScale)).EndInit();
-			this.splitContainer1.Panel1.ResumeLayout(false);
-			this.splitContainer1.Panel2.ResumeLayout(false);
-			((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).EndInit();
-			this.splitContainer1.ResumeLayout(false);
+			this.cameraLogSplit.Panel1.ResumeLayout(false);
+			this.cameraLogSplit.Panel2.ResumeLayout(false);
+			((System.ComponentModel.ISupportInitialize)(this.cameraLogSplit)).EndInit();
+			this.cameraLogSplit.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}

@@ -74,7 +74,7 @@ namespace valdedor
             return str.Replace("\"", "");
         }
 
-        protected int SatinizeInt(string str)
+        protected int SanitizeInt(string str)
         {
             // Throws FormatException on a non-numeric field, which aborts the whole load.
             return int.Parse(Sanitize(str));
@@ -117,8 +117,8 @@ namespace valdedor
                             this.Metrics.Add(
                                 Sanitize(lSplitter[0]),
                                 new MetricsDay(
-                                    this.SatinizeInt(lSplitter[1]),
-                                    this.SatinizeInt(lSplitter[2])
+                                    this.SanitizeInt(lSplitter[1]),
+                                    this.SanitizeInt(lSplitter[2])
                                 )
                             );
                         }

@@ -67,7 +67,7 @@ namespace valdedor
             Form.RemoveCameraControl();
         }
 
-        public override void Update(float _elpased)
+        public override void Update(float _elapsed)
         {
             if (!AlreadyTimedOut)
             {
@@ -75,7 +75,7 @@ namespace valdedor
                 // loses time.
                 if (CameraCtrl != null && CameraCtrl.IsReady())
                 {
-                    TimeOut = Math.Max(0, TimeOut - _elpased);
+                    TimeOut = Math.Max(0, TimeOut - _elapsed);
                     if (TimeOut == 0)
                     {
                         // Set before capturing so the photo is requested only once; after that the

@@ -38,7 +38,7 @@ namespace valdedor
       int imWidth = (PhotoCaptured.Width != 0) ? PhotoCaptured.Width : (int)(scale * CameraControl.PHOTO_WIDTH);
       int imHeight = (PhotoCaptured.Height != 0) ? PhotoCaptured.Height : (int)(scale * CameraControl.PHOTO_HEIGHT);
 
-      _g.DrawImage((Image)this.Form.PhotoCaptured, this.PhotoCaptured.X, this.PhotoCaptured.Y , imWidth, imHeight);
+      _g.DrawImage(this.Form.PhotoCaptured, this.PhotoCaptured.X, this.PhotoCaptured.Y , imWidth, imHeight);
 
     }
 

@@ -28,10 +28,10 @@ namespace valdedor
       base.Close();
     }
 
-    public override void Update(float _elpased)
+    public override void Update(float _elapsed)
     {
       // Timer counts down by elapsed time and is reset on every Open.
-      TimeOut -= _elpased;
+      TimeOut -= _elapsed;
       if ( TimeOut < 0 )
         SwitchTo = Id.Capture;
     }

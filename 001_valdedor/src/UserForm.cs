@@ -296,16 +296,16 @@ namespace valdedor {
                     // Crop and RCrop are percentages of the width taken off the left and right.
                     // For example, 10 and 5 on a width of 800 give offsets 80 and 40, leaving a
                     // visible width of 680.
-                    int offset = (int)(Config.I.Crop / 100.0f * CameraControl.PHOTO_WIDTH);
-                    int offset2 = (int)(Config.I.RCrop / 100.0f * CameraControl.PHOTO_WIDTH);
-                    int widthCropped = CameraControl.PHOTO_WIDTH - offset - offset2;
+                    int leftOffset = (int)(Config.I.Crop / 100.0f * CameraControl.PHOTO_WIDTH);
+                    int rightOffset = (int)(Config.I.RCrop / 100.0f * CameraControl.PHOTO_WIDTH);
+                    int widthCropped = CameraControl.PHOTO_WIDTH - leftOffset - rightOffset;
                     // A zero width keeps the rectangle valid when the two crops add up to more
                     // than 100.
                     if (widthCropped < 0) {
                         widthCropped = 0;
                     }
 
-                    Rectangle clipRect = new Rectangle(offset, 0, widthCropped, CameraControl.PHOTO_HEIGHT);
+                    Rectangle clipRect = new Rectangle(leftOffset, 0, widthCropped, CameraControl.PHOTO_HEIGHT);
                     gfx.SetClip(clipRect);
                     gfx.DrawImage(_image, 0, yPos, CameraControl.PHOTO_WIDTH, imageHeight);
                     gfx.ResetClip();
@@ -331,14 +331,14 @@ namespace valdedor {
                 int yPos = CameraControl.PHOTO_HEIGHT_FULL - imageHeight;
 
                 if (Config.I.Crop != 0 || Config.I.RCrop != 0) {
-                    int offset = (int)(Config.I.Crop / 100.0f * CameraControl.PHOTO_WIDTH_FULL);
-                    int offset2 = (int)(Config.I.RCrop / 100.0f * CameraControl.PHOTO_WIDTH_FULL);
-                    int widthCropped = CameraControl.PHOTO_WIDTH_FULL - offset - offset2;
+                    int leftOffset = (int)(Config.I.Crop / 100.0f * CameraControl.PHOTO_WIDTH_FULL);
+                    int rightOffset = (int)(Config.I.RCrop / 100.0f * CameraControl.PHOTO_WIDTH_FULL);
+                    int widthCropped = CameraControl.PHOTO_WIDTH_FULL - leftOffset - rightOffset;
                     if (widthCropped < 0) {
                         widthCropped = 0;
                     }
 
-                    Rectangle clipRect = new Rectangle(offset, 0, widthCropped, CameraControl.PHOTO_HEIGHT_FULL);
+                    Rectangle clipRect = new Rectangle(leftOffset, 0, widthCropped, CameraControl.PHOTO_HEIGHT_FULL);
                     gfx.SetClip(clipRect);
                     gfx.DrawImage(_image, 0, yPos, CameraControl.PHOTO_WIDTH_FULL, imageHeight);
                     gfx.ResetClip();

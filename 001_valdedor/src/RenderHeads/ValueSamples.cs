@@ -296,7 +296,7 @@ namespace RenderHeads
             m_valuesTotal -= oldValue;
             m_valuesSquaredTotal -= oldValue * oldValue;
 
-            m_values[m_valuesIndex] = (float)value;
+            m_values[m_valuesIndex] = value;
             m_valuesTotal += value;
             m_valuesSquaredTotal += value * value;
             CalculateWeightedAverage();

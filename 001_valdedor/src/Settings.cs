@@ -296,7 +296,7 @@ namespace valdedor
       if (xChoise != null)
         MailVersionAutoAdj = GetAttrBool(xChoise, "use_auto_adjust_for_email_version", true);
       else
-        MailVersionAutoAdj = !(settings != null);
+        MailVersionAutoAdj = settings == null;
 
 
     }
@@ -361,9 +361,8 @@ namespace valdedor
         if (Url != "")
           Process.Start(Url);
       }
-      catch (Exception e)
+      catch (Exception)
       {
-        e.ToString();
       }
     }
   }
