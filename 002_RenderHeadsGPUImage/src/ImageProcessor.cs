@@ -302,8 +302,7 @@ namespace RenderHeads.GPUImage
             if (m_task.ImageWidth * m_task.ImageHeight * bytesPerPixel != inputImage.Length)
                 return;
 
-            Stopwatch sw;
-            sw = Stopwatch.StartNew();
+            Stopwatch sw = Stopwatch.StartNew();
            
             //  Cache the source data in case of any loss of device
             m_task.InputImageData = inputImage;
@@ -327,8 +326,7 @@ namespace RenderHeads.GPUImage
             if (m_task.ImageWidth != inputImage.Width || m_task.ImageHeight != inputImage.Height)
                 return;
 
-            Stopwatch sw;
-            sw = Stopwatch.StartNew();
+            Stopwatch sw = Stopwatch.StartNew();
 
             //  Cache the source data in case of any loss of device
             m_task.InputImageBitmap = inputImage;
@@ -502,12 +500,9 @@ namespace RenderHeads.GPUImage
                     FilterChain chain = new FilterChain();
                     chain.Create(m_mdx, m_yuv2rgbFilter, tile, null);
                     
-                    Stopwatch sw;
-
-                    sw = Stopwatch.StartNew();
                     Texture outputTexture = null;
 
-                    sw = Stopwatch.StartNew();
+                    Stopwatch sw = Stopwatch.StartNew();
                     if (m_isPassThrough)
                         outputTexture = chain.RenderFilterChain(true, tile.Texture, null);
                     else

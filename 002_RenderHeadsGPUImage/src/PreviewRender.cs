@@ -145,11 +145,8 @@ namespace RenderHeads.GPUImage
 			// This is the repeat count of the background, not a pixel size. A 640 by 384 viewport
 			// gives scales of 10 and 6.
 			float tileSize = 64;
-			float scale_x = m_mdx.BackBufferRect.Width / tileSize;
-			float scale_y = m_mdx.BackBufferRect.Height / tileSize;
-
-			scale_x = m_mdx.GraphicsDevice.Viewport.Width / tileSize;
-			scale_y = m_mdx.GraphicsDevice.Viewport.Height / tileSize;
+			float scale_x = m_mdx.GraphicsDevice.Viewport.Width / tileSize;
+			float scale_y = m_mdx.GraphicsDevice.Viewport.Height / tileSize;
 
 			switch (m_backgroundMode)
 			{
@@ -204,10 +201,10 @@ namespace RenderHeads.GPUImage
 			// Maps the tile from image pixels to window pixels. For a 1920 wide image shown 960
 			// wide the scale is 2, so a tile at x 512 and 256 wide lands at 256 plus the offset,
 			// 128 wide.
-			targetRect.Width = (int)Math.Ceiling((double)(tile.SourceRegion.Width / m_previewRectScale));
-			targetRect.Height = (int)Math.Ceiling((double)(tile.SourceRegion.Height / m_previewRectScale));
-			targetRect.X = (int)Math.Ceiling((double)(tile.SourceRegion.X / m_previewRectScale + m_previewRectOffset.X));
-			targetRect.Y = (int)Math.Ceiling((double)(tile.SourceRegion.Y / m_previewRectScale + m_previewRectOffset.Y));
+			targetRect.Width = (int)Math.Ceiling(tile.SourceRegion.Width / m_previewRectScale);
+			targetRect.Height = (int)Math.Ceiling(tile.SourceRegion.Height / m_previewRectScale);
+			targetRect.X = (int)Math.Ceiling(tile.SourceRegion.X / m_previewRectScale + m_previewRectOffset.X);
+			targetRect.Y = (int)Math.Ceiling(tile.SourceRegion.Y / m_previewRectScale + m_previewRectOffset.Y);
 
 			Rectangle sourceRect = new Rectangle(
 				tile.TextureOffsetX,

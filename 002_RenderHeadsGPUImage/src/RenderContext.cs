@@ -460,8 +460,8 @@ namespace RenderHeads.GPUImage
             }
             // Requested sizes are clamped to the device limit with a floor of 64, e.g. 4096 on a
             // 2048 device becomes 2048; the clamped values are written back to the caller.
-            m_maxTexWidth = maxWidth = Math.Max(64, Math.Min((int) maxWidth, caps.MaxTextureWidth));
-            m_maxTexHeight = maxHeight = Math.Max(64, Math.Min((int) maxHeight, caps.MaxTextureHeight));
+            m_maxTexWidth = maxWidth = Math.Max(64, Math.Min(maxWidth, caps.MaxTextureWidth));
+            m_maxTexHeight = maxHeight = Math.Max(64, Math.Min(maxHeight, caps.MaxTextureHeight));
 
             if (m_deviceType == DeviceType.Reference)
                 warnings.Add(

@@ -89,33 +89,33 @@ namespace RenderHeads.GPUImage
             {
                 float hh = h * 6.0f;
                 float hhi = (float)Math.Floor(hh);
-                float f = v * (1.0f - s);
-                float p1 = v * (1.0f - s * (hh - hhi));
-                float q = v * (1.0f - s * (1.0f - (hh - hhi)));
+                float p = v * (1.0f - s);
+                float q = v * (1.0f - s * (hh - hhi));
+                float t = v * (1.0f - s * (1.0f - (hh - hhi)));
 
                 if (hhi == 0f)
                 {
-                    rgb = new Vector3(v, q, f);
+                    rgb = new Vector3(v, t, p);
                 }
                 else if (hhi == 1f)
                 {
-                    rgb = new Vector3(p1, v, f);
+                    rgb = new Vector3(q, v, p);
                 }
                 else if (hhi == 2f)
                 {
-                    rgb = new Vector3(f, v, q);
+                    rgb = new Vector3(p, v, t);
                 }
                 else if (hhi == 3f)
                 {
-                    rgb = new Vector3(f, p1, v);
+                    rgb = new Vector3(p, q, v);
                 }
                 else if (hhi == 4f)
                 {
-                    rgb = new Vector3(q, f, v);
+                    rgb = new Vector3(t, p, v);
                 }
                 else
                 {
-                    rgb = new Vector3(v, f, p1);
+                    rgb = new Vector3(v, p, q);
                 }
             }
 
