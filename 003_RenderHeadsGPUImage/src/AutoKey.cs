@@ -32,8 +32,8 @@ namespace RenderHeads.GPUImage
                 case HueSearch.All: hue = m_histogramData.Hue.FindPeak(0.1f); break;
                 // These ranges are bucket indices in the hue histogram. The peak threshold 0.1 is
                 // an absolute count, so any bucket with at least one sample passes.
-                case HueSearch.GreenOnly: { float gv, bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 80, 160, out gv); } break;
-                case HueSearch.BlueOnly: { float gv, bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 200, 260, out bv); } break;
+                case HueSearch.GreenOnly: { float gv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 80, 160, out gv); } break;
+                case HueSearch.BlueOnly: { float bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 200, 260, out bv); } break;
                 case HueSearch.GreenBlueOnly:
                     {
                         float gv, bv, h1, h2;
@@ -65,8 +65,8 @@ namespace RenderHeads.GPUImage
 			switch (search)
 			{
 				case HueSearch.All: hue = m_histogramData.Hue.FindPeak(0.1f); break;
-				case HueSearch.GreenOnly: { float gv, bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 80, 160, out gv); } break;
-				case HueSearch.BlueOnly: { float gv, bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 200, 260, out bv); } break;
+				case HueSearch.GreenOnly: { float gv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 80, 160, out gv); } break;
+				case HueSearch.BlueOnly: { float bv; hue = m_histogramData.Hue.FindPeakInRange(0.1f, 200, 260, out bv); } break;
 				case HueSearch.GreenBlueOnly:
 					{
 						float gv, bv, h1, h2;

@@ -76,7 +76,7 @@ namespace RenderHeads.GPUImage
 
         float Saturate(float val)
         {
-            return (float)Math.Max(0, Math.Min(1, val));
+            return Math.Max(0, Math.Min(1, val));
         }
 
         public override void SetInputTexture(Texture texture, float width, float height)
@@ -124,8 +124,8 @@ namespace RenderHeads.GPUImage
                             SurfaceDescription desc = surface.Description;
                             // The intermediate textures match the input's size and are acquired in
                             // pass 0; End must run to return them to the cache.
-                            m_blurredBackground = m_renderer.TextureCache.GetTexture((int)desc.Width, (int)desc.Height, true);
-                            m_blurredMask = m_renderer.TextureCache.GetTexture((int)desc.Width, (int)desc.Height, true);
+                            m_blurredBackground = m_renderer.TextureCache.GetTexture(desc.Width, desc.Height, true);
+                            m_blurredMask = m_renderer.TextureCache.GetTexture(desc.Width, desc.Height, true);
                         }
                         finally
                         {

@@ -159,17 +159,17 @@ namespace RenderHeads.GPUImage
 		{
 			byte* sourcePtr = (byte*)sourceData.Scan0;
 			// Each row starts Stride bytes after the previous one, which can be more than width*3.
-			float b = (float)*(sourcePtr + (x * 3) + 0 + y * sourceData.Stride) / 255.0f;
-			float g = (float)*(sourcePtr + (x * 3) + 1 + y * sourceData.Stride) / 255.0f;
-			float r = (float)*(sourcePtr + (x * 3) + 2 + y * sourceData.Stride) / 255.0f;
+			float b = *(sourcePtr + (x * 3) + 0 + y * sourceData.Stride) / 255.0f;
+			float g = *(sourcePtr + (x * 3) + 1 + y * sourceData.Stride) / 255.0f;
+			float r = *(sourcePtr + (x * 3) + 2 + y * sourceData.Stride) / 255.0f;
 			AddSampleRGB(r, g, b);
 		}
 
 		void SamplePixel(byte[] sourceData, int x, int y, UInt32 width, UInt32 height)
 		{
-			float b = (float)sourceData[(x * 4) + 0 + (y * width * 4)] / 255.0f;
-			float g = (float)sourceData[(x * 4) + 1 + (y * width * 4)] / 255.0f;
-			float r = (float)sourceData[(x * 4) + 2 + (y * width * 4)] / 255.0f;
+			float b = sourceData[(x * 4) + 0 + (y * width * 4)] / 255.0f;
+			float g = sourceData[(x * 4) + 1 + (y * width * 4)] / 255.0f;
+			float r = sourceData[(x * 4) + 2 + (y * width * 4)] / 255.0f;
 			AddSampleRGB(r, g, b);
 		}
 	}

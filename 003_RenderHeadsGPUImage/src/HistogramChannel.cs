@@ -146,7 +146,7 @@ namespace RenderHeads.GPUImage
         private float MedianOdd(float[] values)
         {
             Array.Sort(values);
-            int index = (int)((values.Length - 1) / 2);
+            int index = (values.Length - 1) / 2;
             return values[index];
         }
 
@@ -158,8 +158,6 @@ namespace RenderHeads.GPUImage
             float[] values = new float[(windowSize * 2) + 1];
             for (int i = 0; i < m_buckets.Length; i++)
             {
-                float sum = 0;
-                float weights = 0;
                 if (wrap == true)
                 {
                     int k = 0;
@@ -306,8 +304,7 @@ namespace RenderHeads.GPUImage
                 float diff = (BucketIndexToValue(i) - mean);
                 variance += m_buckets[i] * (diff * diff);
             }
-            float EX2 = variance / m_sampleCount;
-            return EX2;
+            return variance / m_sampleCount;
         }
 
         private class Island
@@ -366,18 +363,18 @@ namespace RenderHeads.GPUImage
                 currentIsland = null;
             }
 
-            Island weightest = null;
+            Island heaviest = null;
             foreach (Island island in islands)
             {
-                if (weightest == null || island.weight > weightest.weight)
+                if (heaviest == null || island.weight > heaviest.weight)
                 {
-                    weightest = island;
+                    heaviest = island;
                 }
             }
 
             foreach (Island island in islands)
             {
-                if (island != weightest)
+                if (island != heaviest)
                 {
                     for (uint j = island.start; j < island.end; j++)
                     {
