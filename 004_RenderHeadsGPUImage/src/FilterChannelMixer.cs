@@ -142,15 +142,9 @@ namespace RenderHeads.GPUImage
 
 			// Each row is widened to a Vector4 with W set to 0 before it is sent to rGain, gGain
 			// and bGain.
-			Vector4 temp;
-			temp = new Vector4( m_red.X, m_red.Y, m_red.Z, 0 );
-			m_effect.SetValue( m_paramRed, temp );
-			
-			temp = new Vector4( m_green.X, m_green.Y, m_green.Z, 0 );
-			m_effect.SetValue( m_paramGreen, temp );
-			
-			temp = new Vector4( m_blue.X, m_blue.Y, m_blue.Z, 0 );
-			m_effect.SetValue( m_paramBlue, temp );
+			m_effect.SetValue( m_paramRed, new Vector4( m_red.X, m_red.Y, m_red.Z, 0 ) );
+			m_effect.SetValue( m_paramGreen, new Vector4( m_green.X, m_green.Y, m_green.Z, 0 ) );
+			m_effect.SetValue( m_paramBlue, new Vector4( m_blue.X, m_blue.Y, m_blue.Z, 0 ) );
 		}
 
 

@@ -56,7 +56,7 @@ namespace RenderHeads.GPUImage
 				m_effect.SetValue( m_paramTextureSize, new SlimDX.Vector4(desc.Width, desc.Height, 0, 0) );
 				// Half a texel in texture coordinates on each axis, e.g. 0.5/480 for a 480-high
 				// texture.
-				m_effect.SetValue( m_paramPixelSize, new SlimDX.Vector4(0.5f/((float)desc.Width), 0.5f/((float)desc.Height), 0, 0) );
+				m_effect.SetValue( m_paramPixelSize, new SlimDX.Vector4(0.5f/desc.Width, 0.5f/desc.Height, 0, 0) );
 			}
 		}
 

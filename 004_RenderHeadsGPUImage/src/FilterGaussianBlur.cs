@@ -94,7 +94,7 @@ namespace RenderHeads.GPUImage
 				m_effect.SetValue( m_paramTextureSize, new SlimDX.Vector4(desc.Width, desc.Height, 0, 0) );
 				// Half a texel in texture coordinates, e.g. 0.5/640 = 0.00078125 for a 640-wide
 				// texture.
-				m_effect.SetValue( m_paramPixelSize, new SlimDX.Vector4(0.5f/((float)desc.Width), 0.5f/((float)desc.Height), 0, 0) );
+				m_effect.SetValue( m_paramPixelSize, new SlimDX.Vector4(0.5f/desc.Width, 0.5f/desc.Height, 0, 0) );
 			}
 
 			// Any pass number other than 1 falls through to the horizontal pass, so an

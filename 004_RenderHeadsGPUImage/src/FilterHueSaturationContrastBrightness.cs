@@ -214,9 +214,8 @@ namespace RenderHeads.GPUImage
 			Matrix m2inv = Matrix.Invert ( m2 );
 
 
-			Matrix m3 = m2;
 			Matrix r3 = Matrix.RotationZ ( hue );
-			m3 = Matrix.Multiply( m2, r3 );
+			Matrix m3 = Matrix.Multiply( m2, r3 );
 			m3 = Matrix.Multiply( m3, m2inv );
 			m3 = Matrix.Transpose(m3);
 
