@@ -251,7 +251,6 @@ namespace RenderHeads.Video.Capture
         public unsafe CameraRenderer CreateVideoCapture(string name, bool allowNativeImage, int formatIndex)
         {
             CameraRenderer cameraRenderer = null;
-            cameraRenderer = null;
 
             DSVideoCaptureDevice* device = FindCaptureDevice(name);
             if (device != null)
