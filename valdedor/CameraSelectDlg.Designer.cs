@@ -15,24 +15,24 @@ namespace valdedor
 
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelCamera = new System.Windows.Forms.Label();
             this.camaraCombo = new System.Windows.Forms.ComboBox();
             this.okBtn = new System.Windows.Forms.Button();
             this.cancelBtn = new System.Windows.Forms.Button();
-            this.label2 = new System.Windows.Forms.Label();
+            this.labelPhotoTime = new System.Windows.Forms.Label();
             this.PhotoTime = new System.Windows.Forms.NumericUpDown();
             ((System.ComponentModel.ISupportInitialize)(this.PhotoTime)).BeginInit();
             this.SuspendLayout();
             // 
-            // label1
+            // labelCamera
             // 
-            this.label1.Location = new System.Drawing.Point(49, 15);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(46, 13);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Camara:";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.TopRight;
-            this.label1.Click += new System.EventHandler(this.label1_Click);
+            this.labelCamera.Location = new System.Drawing.Point(49, 15);
+            this.labelCamera.Name = "labelCamera";
+            this.labelCamera.Size = new System.Drawing.Size(46, 13);
+            this.labelCamera.TabIndex = 0;
+            this.labelCamera.Text = "Camara:";
+            this.labelCamera.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.labelCamera.Click += new System.EventHandler(this.labelCamera_Click);
             // 
             // camaraCombo
             // 
@@ -63,14 +63,14 @@ namespace valdedor
             this.cancelBtn.UseVisualStyleBackColor = true;
             this.cancelBtn.Click += new System.EventHandler(this.OnCancelBtnClick);
             // 
-            // label2
+            // labelPhotoTime
             // 
-            this.label2.Location = new System.Drawing.Point(1, 43);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(94, 13);
-            this.label2.TabIndex = 4;
-            this.label2.Text = "Tiempo Captura:";
-            this.label2.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.labelPhotoTime.Location = new System.Drawing.Point(1, 43);
+            this.labelPhotoTime.Name = "labelPhotoTime";
+            this.labelPhotoTime.Size = new System.Drawing.Size(94, 13);
+            this.labelPhotoTime.TabIndex = 4;
+            this.labelPhotoTime.Text = "Tiempo Captura:";
+            this.labelPhotoTime.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
             // PhotoTime
             // 
@@ -89,11 +89,11 @@ namespace valdedor
             this.ClientSize = new System.Drawing.Size(391, 159);
             this.ControlBox = false;
             this.Controls.Add(this.PhotoTime);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.labelPhotoTime);
             this.Controls.Add(this.cancelBtn);
             this.Controls.Add(this.okBtn);
             this.Controls.Add(this.camaraCombo);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelCamera);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Name = "CameraSelectDlg";
             this.Text = "Configuracion Camara";
@@ -101,11 +101,11 @@ namespace valdedor
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelCamera;
         private System.Windows.Forms.ComboBox camaraCombo;
         private System.Windows.Forms.Button okBtn;
         private System.Windows.Forms.Button cancelBtn;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label labelPhotoTime;
         private System.Windows.Forms.NumericUpDown PhotoTime;
     }
 }

@@ -50,7 +50,7 @@ namespace valdedor
             this.camaraCombo.SelectedIndex = this.camaraCombo.Items.Count > 0 ? 0 : -1;
         }
 
-        private void label1_Click(object sender, EventArgs e)
+        private void labelCamera_Click(object sender, EventArgs e)
         {
 
         }

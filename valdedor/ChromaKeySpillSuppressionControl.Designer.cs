@@ -17,11 +17,11 @@ namespace valdedor
         private System.Windows.Forms.Label labelKeyColour;
         private System.Windows.Forms.CheckBox checkActive;
         private System.Windows.Forms.Button buttonShowHide;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelMinSaturation;
         private System.Windows.Forms.TrackBar trackBarMinSaturation;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label labelHueShift;
         private System.Windows.Forms.TrackBar trackBarHueShift;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label labelAlphaStrength;
         private System.Windows.Forms.TrackBar trackBarAlphaStrength;
         private System.Windows.Forms.TrackBar trackBarHue;
 
@@ -56,11 +56,11 @@ namespace valdedor
             this.trackBarThreshold = new System.Windows.Forms.TrackBar();
             this.labelHardness = new System.Windows.Forms.Label();
             this.trackBarHardness = new System.Windows.Forms.TrackBar();
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelMinSaturation = new System.Windows.Forms.Label();
             this.trackBarMinSaturation = new System.Windows.Forms.TrackBar();
-            this.label2 = new System.Windows.Forms.Label();
+            this.labelHueShift = new System.Windows.Forms.Label();
             this.trackBarHueShift = new System.Windows.Forms.TrackBar();
-            this.label3 = new System.Windows.Forms.Label();
+            this.labelAlphaStrength = new System.Windows.Forms.Label();
             this.trackBarAlphaStrength = new System.Windows.Forms.TrackBar();
             this.trackBarHue = new System.Windows.Forms.TrackBar();
             this.groupMain.SuspendLayout();
@@ -123,11 +123,11 @@ namespace valdedor
             this.flowMain.Controls.Add(this.trackBarThreshold);
             this.flowMain.Controls.Add(this.labelHardness);
             this.flowMain.Controls.Add(this.trackBarHardness);
-            this.flowMain.Controls.Add(this.label1);
+            this.flowMain.Controls.Add(this.labelMinSaturation);
             this.flowMain.Controls.Add(this.trackBarMinSaturation);
-            this.flowMain.Controls.Add(this.label2);
+            this.flowMain.Controls.Add(this.labelHueShift);
             this.flowMain.Controls.Add(this.trackBarHueShift);
-            this.flowMain.Controls.Add(this.label3);
+            this.flowMain.Controls.Add(this.labelAlphaStrength);
             this.flowMain.Controls.Add(this.trackBarAlphaStrength);
             this.flowMain.FlowDirection = System.Windows.Forms.FlowDirection.TopDown;
             this.flowMain.Location = new System.Drawing.Point(3, 34);
@@ -198,15 +198,15 @@ namespace valdedor
             this.trackBarHardness.TickFrequency = 100;
             this.trackBarHardness.Scroll += new System.EventHandler(this.trackBarHardness_Scroll);
             // 
-            // label1
+            // labelMinSaturation
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(3, 156);
-            this.label1.Name = "label1";
-            this.label1.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
-            this.label1.Size = new System.Drawing.Size(78, 16);
-            this.label1.TabIndex = 9;
-            this.label1.Text = "Min Saturation:";
+            this.labelMinSaturation.AutoSize = true;
+            this.labelMinSaturation.Location = new System.Drawing.Point(3, 156);
+            this.labelMinSaturation.Name = "labelMinSaturation";
+            this.labelMinSaturation.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
+            this.labelMinSaturation.Size = new System.Drawing.Size(78, 16);
+            this.labelMinSaturation.TabIndex = 9;
+            this.labelMinSaturation.Text = "Min Saturation:";
             // 
             // trackBarMinSaturation
             // 
@@ -219,15 +219,15 @@ namespace valdedor
             this.trackBarMinSaturation.TickFrequency = 100;
             this.trackBarMinSaturation.Scroll += new System.EventHandler(this.trackBarMinSaturation_Scroll);
             // 
-            // label2
+            // labelHueShift
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(3, 197);
-            this.label2.Name = "label2";
-            this.label2.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
-            this.label2.Size = new System.Drawing.Size(51, 16);
-            this.label2.TabIndex = 11;
-            this.label2.Text = "Hue Shift";
+            this.labelHueShift.AutoSize = true;
+            this.labelHueShift.Location = new System.Drawing.Point(3, 197);
+            this.labelHueShift.Name = "labelHueShift";
+            this.labelHueShift.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
+            this.labelHueShift.Size = new System.Drawing.Size(51, 16);
+            this.labelHueShift.TabIndex = 11;
+            this.labelHueShift.Text = "Hue Shift";
             // 
             // trackBarHueShift
             // 
@@ -241,15 +241,15 @@ namespace valdedor
             this.trackBarHueShift.TickFrequency = 100;
             this.trackBarHueShift.Scroll += new System.EventHandler(this.trackBarHueShift_Scroll);
             // 
-            // label3
+            // labelAlphaStrength
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(3, 238);
-            this.label3.Name = "label3";
-            this.label3.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
-            this.label3.Size = new System.Drawing.Size(77, 16);
-            this.label3.TabIndex = 13;
-            this.label3.Text = "Alpha Strength";
+            this.labelAlphaStrength.AutoSize = true;
+            this.labelAlphaStrength.Location = new System.Drawing.Point(3, 238);
+            this.labelAlphaStrength.Name = "labelAlphaStrength";
+            this.labelAlphaStrength.Padding = new System.Windows.Forms.Padding(0, 3, 0, 0);
+            this.labelAlphaStrength.Size = new System.Drawing.Size(77, 16);
+            this.labelAlphaStrength.TabIndex = 13;
+            this.labelAlphaStrength.Text = "Alpha Strength";
             // 
             // trackBarAlphaStrength
             // 
